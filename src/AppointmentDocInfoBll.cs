@@ -282,7 +282,7 @@ namespace IXRANOR
         public DataSet SelectOutWatchTimes(string docSysId, string date,int appointmentType,string deptId,decimal cycleId=-1)
         {
         //SetAppointmentLimitsByType 获取预约限制
-            string setAppointmentLimitsByType = Common.ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+            string setAppointmentLimitsByType = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
 
             string onlyDeptTimes = ConfigARS.GetConfigValueForValue("AppointmentTimeLimit", "OnlyDeptTimesDeptIdList");
 
@@ -382,7 +382,7 @@ namespace IXRANOR
             var dal = GetDALInstance<IDocInfo>(transfer);
             // The IsOpenNewMZJH switch is read per call and passed to the data layer as a string,
             // which chooses the outpatient-plan procedure.
-            string isNew = ConfigContent.GetConfigValue("IsOpenNewMZJH");//是否开启新 门诊计划 存储过程
+            string isNew = ConfigARS.GetConfigValueForValue("ConfigContent", "IsOpenNewMZJH");//是否开启新 门诊计划 存储过程
             return dal.GetDocNameAndRoom(docId, workDate ,cycleId,isNew);
         }
 

@@ -17,7 +17,7 @@ using transfer.com.solviria.transfer.request.patientinfo.param;
 using transfer.com.solviria.transfer.request.patientinfo.model;
 using transfer.com.solviria.transfer.request;
 using transfer.com.solviria.transfer.request.patientinfo;
-using MelteRoEncryption.Encryption;
+using ZyArsEncryption.Encryption;
 
 namespace IXRANOR
 {
@@ -131,8 +131,8 @@ namespace IXRANOR
 
         private void RegularSMSending()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             ARS.FPatInfo fpatinfo = new ARS.FPatInfo(this.hisDataObj);
             bool result = fpatinfo.SendSMS();
             ajsend.AddTextParam("result", result == true ? "1" : "0");
@@ -141,8 +141,8 @@ namespace IXRANOR
 
         private void SaveMessage()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string txtMessage = aj.GetTextValue("txtMessage");
 
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
@@ -156,8 +156,8 @@ namespace IXRANOR
 
         private void SelectInfoByCardId()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string cardId = aj.GetTextValue("cardId");
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
             DataSet ds = pai.getInfoByCardId(cardId);
@@ -167,8 +167,8 @@ namespace IXRANOR
         private void SelectPatInfoByCardId()
         {
             string result = "0";
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string cardId = aj.GetTextValue("cardId");
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
             Model.OutPAT PatInfo = pai.GetPatInfoByCardId(cardId);
@@ -189,7 +189,7 @@ namespace IXRANOR
                 result = "1";
             }
 
-            string JsonStr = TorleMexTools.Newtonsoft.Json.JsonConvert.SerializeObject(PatInfo);
+            string JsonStr = Newtonsoft.Json.JsonConvert.SerializeObject(PatInfo);
             ajsend.AddTextParam("jsonStr", JsonStr);
             ajsend.AddTextParam("result", result);
 
@@ -257,8 +257,8 @@ namespace IXRANOR
 
         private void InsertPatInfoForUnHasCard()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
 
             Model.AppointmentRegister.RegisterInfo register = new Model.AppointmentRegister.RegisterInfo();
             register.RegisterName = aj.GetTextValue("registerName");
@@ -344,7 +344,7 @@ namespace IXRANOR
             //生成新的HISDataObj 对象，指定正在处理预约业务的医生的所在院区的编号
             if (this.hisDataObj == null)
             {
-                this.hisDataObj = new TorleMexTools.HISDataObj(default(DateTime));
+                this.hisDataObj = new ZYUtilTools.HISDataObj(default(DateTime));
             }
             Model.SystemUser sysUserBean = this.GetSysUser(register.DocId);
             if (sysUserBean == null)
@@ -434,8 +434,8 @@ namespace IXRANOR
 
         private void InsertPatInfoForHasCard()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             Model.AppointmentRegister.RegisterInfo register = new Model.AppointmentRegister.RegisterInfo();
             register.RegisterCardId = aj.GetTextValue("registerCardId");
             register.RegisterName = aj.GetTextValue("registerName");
@@ -568,7 +568,7 @@ namespace IXRANOR
             //生成新的HISDataObj 对象，指定正在处理预约业务的医生的所在院区的编号
             if (this.hisDataObj == null)
             {
-                this.hisDataObj = new TorleMexTools.HISDataObj(default(DateTime));
+                this.hisDataObj = new ZYUtilTools.HISDataObj(default(DateTime));
             }
             Model.SystemUser sysUserBean = this.GetSysUser(register.DocId);
             if (sysUserBean == null)
@@ -739,14 +739,14 @@ namespace IXRANOR
         /// <param name="hisDataObj"></param>
         /// <param name="appointmentType"></param>
         /// <returns></returns>
-        public int GetAppointTimePoint(string deptId, string docId, string strDate, string endDate, TorleMexTools.HISDataObj hisDataObj, int appointmentType)
+        public int GetAppointTimePoint(string deptId, string docId, string strDate, string endDate, ZYUtilTools.HISDataObj hisDataObj, int appointmentType)
         {
             int count = 0;
             DataSet ds = new DataSet();
             // 调用门诊服务器查询时段
             FDocInfo doc = new FDocInfo(hisDataObj);
 
-            string SetAppointmentLimitsByType = Common.ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+            string SetAppointmentLimitsByType = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
             //为了查询方便修改传入的值 字符串类型
             strDate = Convert.ToDateTime(strDate).ToString("yyyy-MM-dd HH:mm:ss");
             endDate = Convert.ToDateTime(endDate).ToString("yyyy-MM-dd HH:mm:ss");
@@ -926,8 +926,8 @@ namespace IXRANOR
 
         private void RegisterNoCardToCard()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string RegisterId = aj.GetTextValue("RegisterId");
             string CardId = aj.GetTextValue("CardId");
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
@@ -939,8 +939,8 @@ namespace IXRANOR
         
         private void SelectASInfo()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string registerId = aj.GetTextValue("register_Id");
             string idCard = aj.GetTextValue("idCard");
             string strDate = aj.GetTextValue("dt1");
@@ -955,7 +955,7 @@ namespace IXRANOR
             }
             else
             {
-                deptId = MelteRoEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("deptId"));
+                deptId = ZyArsEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("deptId"));
             }
 
             string docId = "";
@@ -965,7 +965,7 @@ namespace IXRANOR
             }
             else
             {
-                docId = MelteRoEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("docId"));
+                docId = ZyArsEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("docId"));
             }
 
             string typ = aj.GetTextValue("typ");
@@ -1012,7 +1012,7 @@ namespace IXRANOR
                                                                      ,"APPOINT_TYPE_NAME","DEPT_DESCRIPTION", "MOBILE", "HOME_PHONE", "HOME_ADDRESS","INVALID","APPOINTMENT_TYPE_NAME"
                                                                      ,"IDNUMBER","SEX","UNIT","DOC_ID","CARD_ID","DOC_REGISTER_STATUS","PRICE_FIRST","APPOINTMENT_REASON"
                                                                      ,"APPOINTMENT_OPERATOR_NAME"};
-                    string asInfo = TorleMexTools.JsonTools.SearchToJson.GetJosnString(count, ds.Tables[0], ColumnNameArr);
+                    string asInfo = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(count, ds.Tables[0], ColumnNameArr);
                     ajsend.AddTextParam("asInfo", asInfo);
                     ajsend.AddTextParam("total", count.ToString());
                     ajsend.Send(response);
@@ -1023,7 +1023,7 @@ namespace IXRANOR
                                                                      ,"APPOINT_TYPE_NAME","DEPT_DESCRIPTION", "MOBILE", "HOME_PHONE", "HOME_ADDRESS","INVALID","APPOINTMENT_TYPE_NAME"
                                                                      ,"IDNUMBER","SEX","UNIT","DOC_ID","CARD_ID","DOC_REGISTER_STATUS","APPOINTMENT_REASON"
                                                                      ,"APPOINTMENT_OPERATOR_NAME"};
-                    string asInfo = TorleMexTools.JsonTools.SearchToJson.GetJosnString(count, ds.Tables[0], ColumnNameArr);
+                    string asInfo = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(count, ds.Tables[0], ColumnNameArr);
                     ajsend.AddTextParam("asInfo", asInfo);
                     ajsend.AddTextParam("total", count.ToString());
                     ajsend.Send(response);
@@ -1036,8 +1036,8 @@ namespace IXRANOR
         /// </summary>
         private void GetNoCardInfoByRegisterId()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string registerId = "-1";
             string identityId = "-1";
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
@@ -1053,7 +1053,7 @@ namespace IXRANOR
             int count = ds == null ? 0 : ds.Rows.Count;
             string[] ColumnNameArr = new string[] { "REGISTER_ID", "REGISTER_NAME", "DOC_NAME", "DEPT_NAME", "APPOINT_TIME", "REGISTER_TIME", "REGISTER_TIME2"
                                                                    ,"DEPT_DESCRIPTION", "MOBILE", "HOME_PHONE", "HOME_ADDRESS","INVALID","CARD_ID"};
-            string asInfo = TorleMexTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
+            string asInfo = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
             ajsend.AddTextParam("asInfo", asInfo);
             ajsend.AddTextParam("total", count.ToString());
             ajsend.Send(response);
@@ -1062,8 +1062,8 @@ namespace IXRANOR
         //根据预约编号查询患者身份证号码信息
         private void GetpPatInfoByRegisterId()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string registerId = aj.GetTextValue("registerId");
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
             DataSet ds = pai.SelectASInfoByRegisterId(registerId);
@@ -1073,8 +1073,8 @@ namespace IXRANOR
 
         private void GetMessage()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
             string result = pai.GetMessage();
             ajsend.AddTextParam("result", result);
@@ -1083,12 +1083,12 @@ namespace IXRANOR
 
         private void GetAppointmentType()
         {
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
             DataSet ds = pai.GetAppointmentType();
             int count = ds == null ? 0 : ds.Tables[0].Rows.Count;
             string[] ColumnNameArr = new string[] { "APPOINTMENT_TYPE_ID", "APPOINTMENT_TYPE_NAME" };
-            string appointmentTypeList = TorleMexTools.JsonTools.SearchToJson.GetJosnString(count, ds.Tables[0], ColumnNameArr);
+            string appointmentTypeList = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(count, ds.Tables[0], ColumnNameArr);
 
             //增加门诊诊疗类型编辑页面可以调用这个方法读取数据生成select  
             ajsend.AddTextParam("appointmentTypeList", appointmentTypeList);
@@ -1103,8 +1103,8 @@ namespace IXRANOR
             IsOpenHlht = ConfigARS.GetConfigValueForValue("ARSHuLianHuTongServersConfig", "IsOpen");
             IsOpenHlht = IsOpenHlht == "" ? "0" : IsOpenHlht;
 
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string registerId = aj.GetTextValue("registerId");
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
             DataTable ds = pai.SelectInfoById(registerId).Tables[0];
@@ -1153,8 +1153,8 @@ namespace IXRANOR
 
         private void SelectAPCount()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string strDate = aj.GetTextValue("dt1");
             string endDate = aj.GetTextValue("dt2");
 
@@ -1163,7 +1163,7 @@ namespace IXRANOR
 
             int count = ds == null ? 0 : ds.Rows.Count;
             string[] ColumnNameArr = new string[] { "DEPT_NAME", "DOC_NAME", "PEN" };
-            string asInfo = TorleMexTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
+            string asInfo = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
             ajsend.AddTextParam("asInfo", asInfo);
             ajsend.AddTextParam("total", count.ToString());
             ajsend.Send(response);
@@ -1173,8 +1173,8 @@ namespace IXRANOR
         #region 单点作废
         private void UpdateAppoint()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             Model.AppointmentRegister.RegisterInfo register = new Model.AppointmentRegister.RegisterInfo();
             string registerId = aj.GetTextValue("register");
             string type = aj.GetTextValue("type");
@@ -1211,8 +1211,8 @@ namespace IXRANOR
         /// </summary>
         private void SelectInfoByOutPatId()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
 
             decimal outPatId = Convert.ToDecimal(aj.GetTextValue("outPatId"));
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
@@ -1244,8 +1244,8 @@ namespace IXRANOR
         /// </summary>
         public void SelectZyPatInfoByPatInHosId()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
 
             decimal patInHosId = Convert.ToDecimal(aj.GetTextValue("patInHosId"));
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
@@ -1261,8 +1261,8 @@ namespace IXRANOR
         /// </summary>
         private void GetCardIdByInPatId()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
 
             //预约表里面存储OutPatId 和InPatId  但是只有InPatId 相同的情况下 CARD_ID 才有区分意义
             string inPatId = "";
@@ -1279,7 +1279,7 @@ namespace IXRANOR
             {
                 if (this.hisDataObj == null)
                 {
-                    this.hisDataObj = new TorleMexTools.HISDataObj(default(DateTime));
+                    this.hisDataObj = new ZYUtilTools.HISDataObj(default(DateTime));
                 }
                 PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
                 Model.OutPAT outPat = pai.GetOutPatInfoByOutPatId(inPatId);
@@ -1310,7 +1310,7 @@ namespace IXRANOR
             }
             else
             {
-                deptId = MelteRoEncryption.Encryption.ArsPostEncryption.Decode(request.QueryString["deptId"].ToString());
+                deptId = ZyArsEncryption.Encryption.ArsPostEncryption.Decode(request.QueryString["deptId"].ToString());
             }
 
             string docId = "";
@@ -1320,7 +1320,7 @@ namespace IXRANOR
             }
             else
             {
-                docId = MelteRoEncryption.Encryption.ArsPostEncryption.Decode(request.QueryString["docId"].ToString());
+                docId = ZyArsEncryption.Encryption.ArsPostEncryption.Decode(request.QueryString["docId"].ToString());
             }
 
             string typ = request.QueryString["typ"].ToString();
@@ -1432,8 +1432,8 @@ namespace IXRANOR
         #region 获得预约类型统计数据
         private void SelectAppointTypeCount()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string startDate = aj.GetTextValue("startDate") == "" ? DateTime.Now.ToString("yyyy-MM-dd") : aj.GetTextValue("startDate");
             string endDate = aj.GetTextValue("endDate") == "" ? DateTime.Now.ToString("yyyy-MM-dd") : aj.GetTextValue("endDate");
             string deptId = aj.GetTextValue("deptId") == "" || aj.GetTextValue("deptId") == "-1" ? "%" : aj.GetTextValue("deptId");
@@ -1469,8 +1469,8 @@ namespace IXRANOR
 
         private void SelectBreakAppointmentCount()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string startDate = aj.GetTextValue("startDate") == "" ? DateTime.Now.ToString("yyyy-MM-dd") : aj.GetTextValue("startDate");
             string endDate = aj.GetTextValue("endDate") == "" ? DateTime.Now.ToString("yyyy-MM-dd") : aj.GetTextValue("endDate");
             string deptId = aj.GetTextValue("deptId") == "" || aj.GetTextValue("deptId") == "-1" ? "%" : aj.GetTextValue("deptId");
@@ -1508,8 +1508,8 @@ namespace IXRANOR
 
         private void GetAppointDept()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
 
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
             DataTable ds = pai.GetAppointDept(this.hisDataObj.HospitalId).Tables[0];
@@ -1517,7 +1517,7 @@ namespace IXRANOR
 
             int count = ds == null ? 0 : ds.Rows.Count;
             string[] ColumnNameArr = new string[] { "DEPT_ID", "DEPT_NAME", "INPUT_CODE" };
-            string appointDeptList = TorleMexTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
+            string appointDeptList = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
             ajsend.AddCollectParam("result", ds);
             ajsend.Send(response);
 
@@ -1525,8 +1525,8 @@ namespace IXRANOR
 
         private void GetAppointDoc()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string deptId = aj.GetTextValue("deptId") == "" || aj.GetTextValue("deptId") == "-1" ? "%" : aj.GetTextValue("deptId");
 
             PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
@@ -1534,7 +1534,7 @@ namespace IXRANOR
 
             int count = ds == null ? 0 : ds.Rows.Count;
             string[] ColumnNameArr = new string[] { "DOC_ID", "DOC_NAME", "DEPT_ID" };
-            string appointDoctorList = TorleMexTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
+            string appointDoctorList = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(count, ds, ColumnNameArr);
             ajsend.AddCollectParam("result", ds);
             ajsend.Send(response);
         }
@@ -1546,7 +1546,7 @@ namespace IXRANOR
         /// </summary>
         private void GetAppointUserNotice()
         {
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string StrResults = "";
             try
             {
@@ -1571,8 +1571,8 @@ namespace IXRANOR
         //保存预约通知信息
         private void SaveAppointUserNotice()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string info = "";
             info = aj.GetTextValue("info");
             try
@@ -1602,8 +1602,8 @@ namespace IXRANOR
         //返回代替之前班次选择方式
         private void SelectASInfoNew()
         {
-            TorleMexTools.SydaDorAjaxGet aj = new TorleMexTools.SydaDorAjaxGet(request);
-            TorleMexTools.SydaDorAjaxSend ajsend = new TorleMexTools.SydaDorAjaxSend();
+            ZYUtilTools.ZYXmlAjaxGet aj = new ZYUtilTools.ZYXmlAjaxGet(request);
+            ZYUtilTools.ZYXmlAjaxSend ajsend = new ZYUtilTools.ZYXmlAjaxSend();
             string registerId = aj.GetTextValue("register_Id");
             string idCard = aj.GetTextValue("idCard");
             string strDate = aj.GetTextValue("dt1");
@@ -1615,7 +1615,7 @@ namespace IXRANOR
             }
             else
             {
-                deptId = MelteRoEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("deptId"));
+                deptId = ZyArsEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("deptId"));
             }
 
             string docId = "";
@@ -1625,7 +1625,7 @@ namespace IXRANOR
             }
             else
             {
-                docId = MelteRoEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("docId"));
+                docId = ZyArsEncryption.Encryption.ArsPostEncryption.Decode(aj.GetTextValue("docId"));
             }
 
             string typ = aj.GetTextValue("typ");

@@ -40,7 +40,7 @@ namespace IXRANOR
             DataSet ds = new DataSet();
             StringBuilder sb = new StringBuilder();
             FDocInfo fDocInfo = new FDocInfo(hisDataObj);
-            string strSetAppointmentLimitsByType = Common.ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+            string strSetAppointmentLimitsByType = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
             string strIsOpenOutPatName = ConfigARS.GetConfigValueForValue("AppointmentConfig", "IsOpenOutPatName");
             strIsOpenOutPatName = (strIsOpenOutPatName == "") ? "0" : strIsOpenOutPatName;
             #region 获取医师个人预约表信息

@@ -118,7 +118,7 @@ namespace IXRANOR
         public DataSet SelectASInfo(string registerId, string idCard, string dt1, string dt2, string detpId, string typ, string timeType, string appointmentTel, string patIdCard, string docId, string appointmentType, string PatName, string PatCardCode, string Operator)
         {
             // A missing setting defaults to "0".
-            string IsOpenNewMZJH = ConfigContent.GetConfigValue("IsOpenNewMZJH");
+            string IsOpenNewMZJH = ConfigARS.GetConfigValueForValue("ConfigContent", "IsOpenNewMZJH");
             IsOpenNewMZJH = (IsOpenNewMZJH != "") ? IsOpenNewMZJH : "0";
 
             string SQLCONDITION_Clear_Balance = ConfigARS.GetConfigValueForValue("AppointmentConfig", "AppointmentInquiryShowBalance");
@@ -698,7 +698,7 @@ namespace IXRANOR
             IDocInfo dalDocInfo = GetDALInstance<IDocInfo>(transfer);
 
             // Both settings default to "0" when they are empty or missing.
-            string SetAppointmentLimitsByType = ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+            string SetAppointmentLimitsByType = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
             SetAppointmentLimitsByType = string.IsNullOrEmpty(SetAppointmentLimitsByType) ? "0" : SetAppointmentLimitsByType;
 
             string OnlyDeptTimesDeptIdList = ConfigARS.GetConfigValueForValue("AppointmentTimeLimit", "OnlyDeptTimesDeptIdList");

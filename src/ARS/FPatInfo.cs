@@ -11,7 +11,7 @@ using transfer.com.solviria.transfer.request.organizationinfo.param;
 using transfer.com.solviria.transfer.request.patientvisitinfo.service;
 using ZYUtilTools;
 using Model.AppointmentRegister;
-using ZYUtilTools.Newtonsoft.Json;
+using Newtonsoft.Json;
 using Common;
 using System.Web;
 

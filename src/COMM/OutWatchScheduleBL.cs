@@ -165,7 +165,7 @@ namespace IXRANOR.COMM
         public string GetThisDocTimeDianId(string docCode, string deptCode, decimal cycleId, string workDate)
         {
             IOutWatchScheduleDAL dal = this.GetDALInstance<IOutWatchScheduleDAL>(this.transfer);
-            string isDocNum = ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+            string isDocNum = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
             return dal.GetThisDocTimeDianId(docCode, deptCode, cycleId, workDate, isDocNum);
         }
 

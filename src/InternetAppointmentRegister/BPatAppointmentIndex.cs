@@ -446,7 +446,7 @@ namespace IXRANOR.InternetAppointmentRegister
                 //2---字典数值表示启用，根据类型限额数控制
                 //3---字典数值表示启用，根据实际预约号额控制
                 //其他---字典数值表示不启用
-                string SetAppointmentLimitsByType = Common.ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+                string SetAppointmentLimitsByType = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
                 SetAppointmentLimitsByType = SetAppointmentLimitsByType == "" ? "0" : SetAppointmentLimitsByType;
 
                 #region 复诊不进行当天不可预约

@@ -134,7 +134,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
             ZYUtilTools.ZYXmlAjaxSend send = new ZYUtilTools.ZYXmlAjaxSend();
             AppointmentDocInfoBll bll = new AppointmentDocInfoBll(this.hisDataObj);
             //是否按分时预约的方式分配
-            string isSetAppointmentLimitsByType = ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+            string isSetAppointmentLimitsByType = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
             // Blank config counts as "0". Below, modes "2" and "3" build filtered tables, and only
             // "1" and "2" send them.
             isSetAppointmentLimitsByType = string.IsNullOrEmpty(isSetAppointmentLimitsByType) ? "0" : isSetAppointmentLimitsByType;

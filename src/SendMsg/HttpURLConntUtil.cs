@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using ZYUtilTools.Newtonsoft.Json;
+using Newtonsoft.Json;
 using System.IO;
 using System.Net;
 using Model.SendMsg;

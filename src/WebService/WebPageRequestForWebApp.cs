@@ -32,16 +32,16 @@ namespace IXRANOR.WebService
         private void LoadWebPageRequest()
         {
             //代替叫号屏系统请求
-            OutCallScreenRequestPageUrl = ConfigMZYSZ.GetConfigValueForValue("O2OPcWebAppConfig", "OutCallScreenRequestPageUrl");
+            OutCallScreenRequestPageUrl = ConfigARS.GetConfigValueForValue("O2OPcWebAppConfig", "OutCallScreenRequestPageUrl");
 
             //呼叫挂号人 请求
-            MzOrderSignRequestPageUrl = ConfigMZYSZ.GetConfigValueForValue("O2OPcWebAppConfig", "MzOrderSignRequestPageUrl");
+            MzOrderSignRequestPageUrl = ConfigARS.GetConfigValueForValue("O2OPcWebAppConfig", "MzOrderSignRequestPageUrl");
 
             //门诊分诊台呼叫挂号人url
-            OutTriageRequestPageUrl = ConfigMZYSZ.GetConfigValueForValue("O2OPcWebAppConfig", "OutTriageRequestPageUrl");
+            OutTriageRequestPageUrl = ConfigARS.GetConfigValueForValue("O2OPcWebAppConfig", "OutTriageRequestPageUrl");
 
             //门诊推送网易消息地址
-            PushMessageUrl = ConfigMZYSZ.GetConfigValueForValue("ExchangeDateWangYi", "pushMessageUrl");
+            PushMessageUrl = ConfigARS.GetConfigValueForValue("ExchangeDateWangYi", "pushMessageUrl");
         }
 
         #region 属性

@@ -57,7 +57,7 @@ namespace ZYHISBLLComm.ARS
 
             // The per-type limit setting comes from ConfigMZSK, while the two settings below come
             // from ConfigARS.
-            string appointmentTypes = Common.ConfigMZSK.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
+            string appointmentTypes = IXRANOR.ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
             // A missing or empty setting becomes "0", so the data layer always receives a value
             // for the appointment types.
             appointmentTypes = string.IsNullOrEmpty(appointmentTypes) ? "0" : appointmentTypes;

@@ -1,0 +1,79 @@
+using System;
+using System.Configuration;
+using System.Data;
+using MySqlConnector;
+using ZYUtilTools;
+
+namespace ADOFactory
+{
+    /// <summary>
+    /// 数据库访问（MariaDB）：给定事务单元时在其连接与事务上执行，否则使用自己的连接
+    /// </summary>
+    public class DataBase
+    {
+        private readonly ITransfer transfer;
+
+        public DataBase(ITransfer transfer)
+        {
+            this.transfer = transfer;
+        }
+
+        /// <summary>按配置文件中的连接串“ARS”打开连接</summary>
+        public static MySqlConnection OpenConnection()
+        {
+            MySqlConnection connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["ARS"].ConnectionString);
+            connection.Open();
+            return connection;
+        }
+
+        /// <summary>执行查询，返回数据集</summary>
+        /// <param name="parameters">参数名与值交替：“@a”, 值, “@b”, 值…</param>
+        public DataSet ExecuteDataSet(string sql, params object[] parameters)
+        {
+            return Run(sql, parameters, command =>
+            {
+                DataSet ds = new DataSet();
+                new MySqlDataAdapter((MySqlCommand)command).Fill(ds);
+                return ds;
+            });
+        }
+
+        /// <summary>执行命令，返回受影响的行数</summary>
+        public int ExecuteNonQuery(string sql, params object[] parameters)
+        {
+            return Run(sql, parameters, command => command.ExecuteNonQuery());
+        }
+
+        /// <summary>执行查询，返回第一行第一列（无结果为null）</summary>
+        public object ExecuteScalar(string sql, params object[] parameters)
+        {
+            return Run(sql, parameters, command =>
+            {
+                object value = command.ExecuteScalar();
+                return value == DBNull.Value ? null : value;
+            });
+        }
+
+        private T Run<T>(string sql, object[] parameters, Func<IDbCommand, T> work)
+        {
+            MySqlConnection own = transfer == null ? OpenConnection() : null;
+            try
+            {
+                IDbCommand command = own != null ? own.CreateCommand() : transfer.CreateCommand();
+                command.CommandText = sql;
+                for (int i = 0; i + 1 < parameters.Length; i += 2)
+                {
+                    command.Parameters.Add(new MySqlParameter((string)parameters[i], parameters[i + 1] ?? DBNull.Value));
+                }
+                return work(command);
+            }
+            finally
+            {
+                if (own != null)
+                {
+                    own.Dispose();
+                }
+            }
+        }
+    }
+}

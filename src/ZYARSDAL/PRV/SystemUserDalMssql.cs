@@ -1,0 +1,44 @@
+using System.Data;
+using ADOFactory;
+using Model;
+using ZYUtilTools;
+
+namespace ZYARSDAL.PRV
+{
+    /// <summary>
+    /// 系统用户
+    /// </summary>
+    public interface ISystemUserDAL
+    {
+        SystemUser GetSystemUserById(string userSysId);
+    }
+
+    public class SystemUserDalMssql : DataBase, ISystemUserDAL
+    {
+        public SystemUserDalMssql(ITransfer transfer)
+            : base(transfer)
+        { }
+
+        /// <summary>按用户系统号取用户；不存在为null</summary>
+        public SystemUser GetSystemUserById(string userSysId)
+        {
+            DataTable table = ExecuteDataSet("SELECT USER_SYS_ID, USER_ID, USER_CODE, UESR_NAME, DEPT_ID, HOSPITAL_ID, IS_INVALID FROM SYSTEM_USER WHERE USER_SYS_ID=@userSysId",
+                "@userSysId", userSysId).Tables[0];
+            if (table.Rows.Count == 0)
+            {
+                return null;
+            }
+            DataRow row = table.Rows[0];
+            return new SystemUser
+            {
+                UserSysId = row["USER_SYS_ID"].ToString(),
+                UserId = row["USER_ID"].ToString(),
+                UserCode = row["USER_CODE"].ToString(),
+                UserName = row["UESR_NAME"].ToString(),
+                DeptId = row["DEPT_ID"].ToString(),
+                HospitalId = row["HOSPITAL_ID"].ToString(),
+                IsInvalid = row["IS_INVALID"].ToString() == "1"
+            };
+        }
+    }
+}

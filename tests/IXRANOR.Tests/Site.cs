@@ -1,0 +1,53 @@
+using System.Net;
+using System.Net.Http;
+using System.Security;
+using System.Text;
+using System.Xml.Linq;
+using ADOFactory;
+
+namespace IXRANOR.Tests
+{
+    /// <summary>
+    /// Posts to the started site as the client does, and reaches the freshly loaded database.
+    /// </summary>
+    public class Site
+    {
+        public const string Url = "http://127.0.0.1:8080/";
+        private readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+
+        /// <summary>Signs in as a system user (the Login.aspx stand-in); the session cookie stays with this client.</summary>
+        public Site Login(string userSysId)
+        {
+            client.GetStringAsync(Url + "Login.aspx?userSysId=" + userSysId).Wait();
+            return this;
+        }
+
+        /// <summary>POST /Page.aspx?para=… with &lt;root&gt; holding one element per pair (name, value, …); the reply's root.</summary>
+        public XElement Post(string page, string para, params string[] pairs)
+        {
+            return XElement.Parse(PostText(page, para, pairs));
+        }
+
+        public string PostText(string page, string para, params string[] pairs)
+        {
+            StringBuilder body = new StringBuilder("<root>");
+            for (int i = 0; i + 1 < pairs.Length; i += 2)
+            {
+                body.Append("<" + pairs[i] + ">" + SecurityElement.Escape(pairs[i + 1]) + "</" + pairs[i] + ">");
+            }
+            body.Append("</root>");
+            HttpResponseMessage reply = client.PostAsync(Url + page + "?para=" + para, new StringContent(body.ToString(), Encoding.UTF8, "text/xml")).Result;
+            return reply.Content.ReadAsStringAsync().Result;
+        }
+
+        public static int Sql(string sql, params object[] parameters)
+        {
+            return new DataBase(null).ExecuteNonQuery(sql, parameters);
+        }
+
+        public static object Scalar(string sql, params object[] parameters)
+        {
+            return new DataBase(null).ExecuteScalar(sql, parameters);
+        }
+    }
+}
