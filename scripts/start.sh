@@ -33,7 +33,7 @@ nginx -c "$data/nginx.conf" -p "$data"
 
 # the first request compiles the pages
 for _ in $(seq 120); do
-  curl -s -o /dev/null -m 60 "http://127.0.0.1:8080/ArsConfig.aspx" && break
+  curl -sf -o /dev/null -m 60 "http://127.0.0.1:8080/ArsConfig.aspx" && break
   sleep 1
 done
 echo "http://127.0.0.1:8080/"

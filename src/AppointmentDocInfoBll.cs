@@ -5,7 +5,6 @@ using Model.AppointmentRegister;
 using ZYUtilTools;
 using Common;
 using System.Xml.Serialization;
-using Common.Config;
 namespace IXRANOR
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Common;
-using ZYHISModel.COMM;
 using ZYHISModel.OUT;
 using ZYHISDAL.DICT;
 using System.Data;

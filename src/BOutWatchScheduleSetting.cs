@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Common;
 using ZYHISModel;
-using ZYHISModel.COMM;
 using ZYHISModel.OUT;
 using ZYHISDAL.DICT;
 using System.Data;

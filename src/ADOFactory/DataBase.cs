@@ -18,6 +18,15 @@ namespace ADOFactory
             this.transfer = transfer;
         }
 
+        /// <summary>命令所在的事务单元；null为自己的连接</summary>
+        protected ITransfer Transfer
+        {
+            get { return transfer; }
+        }
+
+        /// <summary>请求上下文（登录用户、科室、医院、当前时间）</summary>
+        public HISDataObj HisDataObj { get; set; }
+
         /// <summary>按配置文件中的连接串“ARS”打开连接</summary>
         public static MySqlConnection OpenConnection()
         {

@@ -9,7 +9,6 @@ using ZYUtilTools;
 using Common;
 using ZYHISDAL;
 using ZYARSDAL.PRV;
-using ZYHISModel.PRV;
 using ZYHISModel;
 
 namespace IXRANOR.COMM

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using ZYUtilTools;
 
 namespace Common
@@ -23,17 +21,25 @@ namespace Common
             this.hisDataObj = hisDataObj;
         }
 
+        /// <summary>事务单元</summary>
+        public ITransfer Transfer
+        {
+            get { return transfer; }
+            set { transfer = value; }
+        }
+
         /// <summary>取实现接口T的数据访问类，使用自己的连接</summary>
         protected T GetDALInstance<T>()
         {
             return GetDALInstance<T>(null);
         }
 
-        /// <summary>取实现接口T的数据访问类，命令在给定事务单元上执行</summary>
+        /// <summary>取实现接口T的数据访问类，命令在给定事务单元上执行，并带上请求上下文</summary>
         protected T GetDALInstance<T>(ITransfer transfer)
         {
-            Type type = typeof(T).Assembly.GetTypes().First(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t));
-            return (T)Activator.CreateInstance(type, transfer);
+            object dal = ClassBuilder.GetInstance().GetClass<T>(transfer);
+            ((ADOFactory.DataBase)dal).HisDataObj = hisDataObj;
+            return (T)dal;
         }
     }
 }

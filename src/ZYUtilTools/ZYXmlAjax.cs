@@ -39,6 +39,13 @@ namespace ZYUtilTools
             XmlNodeList nodes = doc.DocumentElement.GetElementsByTagName(name);
             return nodes.Count == 0 ? null : nodes[0].InnerText;
         }
+
+        /// <summary>取集合参数的各行：&lt;name&gt;&lt;row&gt;…&lt;/row&gt;…&lt;/name&gt;；请求中没有该参数时为空集合</summary>
+        public XmlNodeList GetListValueByName(string name)
+        {
+            XmlNode list = doc.DocumentElement == null ? null : doc.DocumentElement.SelectSingleNode(name);
+            return (list ?? doc.CreateElement(name)).ChildNodes;
+        }
     }
 
     /// <summary>

@@ -30,13 +30,18 @@ namespace IXRANOR.Tests
 
         public string PostText(string page, string para, params string[] pairs)
         {
-            StringBuilder body = new StringBuilder("<root>");
+            StringBuilder inner = new StringBuilder();
             for (int i = 0; i + 1 < pairs.Length; i += 2)
             {
-                body.Append("<" + pairs[i] + ">" + SecurityElement.Escape(pairs[i + 1]) + "</" + pairs[i] + ">");
+                inner.Append("<" + pairs[i] + ">" + SecurityElement.Escape(pairs[i + 1]) + "</" + pairs[i] + ">");
             }
-            body.Append("</root>");
-            HttpResponseMessage reply = client.PostAsync(Url + page + "?para=" + para, new StringContent(body.ToString(), Encoding.UTF8, "text/xml")).Result;
+            return PostXml(page, para, inner.ToString());
+        }
+
+        /// <summary>POST with the given XML inside &lt;root&gt;; the reply as text.</summary>
+        public string PostXml(string page, string para, string innerXml)
+        {
+            HttpResponseMessage reply = client.PostAsync(Url + page + "?para=" + para, new StringContent("<root>" + innerXml + "</root>", Encoding.UTF8, "text/xml")).Result;
             return reply.Content.ReadAsStringAsync().Result;
         }
 
