@@ -25,6 +25,7 @@ if [ "$new" = 1 ]; then
   sql --default-character-set=utf8mb4 ars < "$root/db/data.sql"
 fi
 
+ln -sfn "$root/stubs" "$root/web/stubs"
 # the site and the stubs on Mono's FastCGI server, behind nginx on 127.0.0.1:8080
 fastcgi-mono-server4 /applications=/:"$root/web" /socket=tcp:127.0.0.1:9000 /logfile="$data/fastcgi.log" </dev/null >"$data/fastcgi.out" 2>&1 &
 echo $! >"$data/fastcgi.pid"

@@ -7,9 +7,6 @@ using System.Data;
 using ZYARSDAL;
 using Common;
 using ZYARSDAL.ARS;
-using cn.dsna.util.images;
-using IXRANOR.Import;
-using ZYARSDAL.OUT;
 using ZyArsEncryption.Encryption;
 
 namespace IXRANOR.Dict

@@ -4,6 +4,9 @@ using System.Security;
 using System.Text;
 using System.Xml.Linq;
 using ADOFactory;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace IXRANOR.Tests
 {

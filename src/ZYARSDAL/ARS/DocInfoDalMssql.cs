@@ -138,7 +138,7 @@ namespace ZYARSDAL.ARS
 
         public DataSet SelectDocTypeInfo(string docTypeName, string syncHisDocForPTD)
         {
-            return ExecuteDataSet("SELECT DOC_CLASS_ID, DOC_CLASS_NAME, CODE, FULL_CODE, ORDER_NO FROM APPOINTMENT_DOC_CLASS WHERE DOC_CLASS_NAME=@name", "@name", docTypeName);
+            return ExecuteDataSet("SELECT DOC_CLASS_ID, DOC_CLASS_NAME, CODE, FULL_CODE, ORDER_NO FROM APPOINTMENT_DOC_CLASS WHERE IFNULL(@name, '')='' OR DOC_CLASS_NAME=@name ORDER BY ORDER_NO, DOC_CLASS_ID", "@name", docTypeName);
         }
 
         public bool InsertDocTypeInfo(string docTypeName, string code, string fullCode)
