@@ -6,7 +6,6 @@ using ZYUtilTools;
 using ZYARSDAL.BlackList;
 
 using Model.BlackList;
-using ZYUtilTools.ExceptionHandle;
 using Model;
 
 

@@ -224,7 +224,7 @@ namespace IXRANOR.BlackList
             else
                 totalCount = dt.Rows.Count;
             string[] arrFields = new string[]{"AUTO_ID","IDNUMBER","CARD_ID","PHONE","END_DATE"};
-            string jsonStr = JsonTools.SearchToJson.GetJosnString(totalCount, dt, arrFields);
+            string jsonStr = ZYUtilTools.JsonTools.SearchToJson.GetJosnString(totalCount, dt, arrFields);
             xmlAjaxSend.AddTextParam("List", jsonStr);
             xmlAjaxSend.Send(this.response);
         }
