@@ -9,3 +9,15 @@ INSERT INTO DICT_SEX(SEX_ID, SEX_NAME, INPUT_CODE) VALUES (1, '男', 'N'), (2, '
 
 INSERT INTO APPOINTMENT_SOURCE(APPOINTMENT_TYPE_ID, APPOINTMENT_TYPE_NAME) VALUES
   (1, '窗口'), (5, '网站'), (10, '诊间'), (15, '电话'), (20, '微信'), (35, '自助机');
+
+INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
+  ('AppointmentConfig', 'SMSWebSericeURLForBL', 'http://127.0.0.1:8080/stubs/Sms.ashx'),
+  ('SpExecInHospitalInsertAppointmentSMS', 'SPName', 'SP_IN_HOSPITAL_INSERT_APPOINTMENT_SMS'),
+  ('ARSHuLianHuTongServersConfig_NEW', 'IsOpen', '0'),
+  ('ARSHuLianHuTongServersConfig_NEW', 'HlHtWebServersUrl_NEW', 'http://127.0.0.1:8080/stubs/Interop.ashx'),
+  ('DataEffectivenessValidationCheckConfig', 'MaxCount', '1,3,5,3'),
+  ('DataEffectivenessValidationCheckConfig', 'DaysSpan', '1,1,7,30'),
+  ('AppointmentTimeLimit', 'BlacklistTimeSet', '1,30,3'),
+  ('AppointmentTimeLimit', 'AppointmentTimeDayBeforeLimit', '0,1,17:00:00');
+
+INSERT INTO APPOINT_TYPE(AUTO_ID, APPOINT_TYPE_NAME) VALUES (1, '初诊'), (2, '复诊');

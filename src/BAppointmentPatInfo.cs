@@ -14,7 +14,6 @@ using Common;
 
 using transfer.com.solviria.transfer.request.patientinfo.service;
 using transfer.com.solviria.transfer.request.patientinfo.param;
-using transfer.com.solviria.transfer.request.patientinfo.model;
 using transfer.com.solviria.transfer.request;
 using transfer.com.solviria.transfer.request.patientinfo;
 using ZyArsEncryption.Encryption;

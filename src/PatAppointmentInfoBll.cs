@@ -12,7 +12,6 @@ using IXRANOR.ARS;
 using IXRANOR.WebService;
 using ZYHISDAL.Out;
 using ZYUtilTools;
-using Common.Config;
 
 namespace IXRANOR
 {

@@ -35,6 +35,12 @@ namespace ADOFactory
             return connection;
         }
 
+        /// <summary>业务层写的T-SQL条件片段改为MariaDB的写法：CONVERT(DATETIME,x)为CAST(x AS DATETIME)</summary>
+        public static string FromTSql(string sql)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(sql ?? "", @"CONVERT\s*\(\s*DATETIME\s*,\s*([^()]+?)\s*\)", "CAST($1 AS DATETIME)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+        }
+
         /// <summary>执行查询，返回数据集</summary>
         /// <param name="parameters">参数名与值交替：“@a”, 值, “@b”, 值…</param>
         public DataSet ExecuteDataSet(string sql, params object[] parameters)

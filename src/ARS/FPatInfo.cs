@@ -8,7 +8,6 @@ using transfer.com.solviria.transfer.request.medicalstaff.service;
 using transfer.com.solviria.transfer.request.medicalstaff.param;
 using transfer.com.solviria.transfer.request.organizationinfo.service;
 using transfer.com.solviria.transfer.request.organizationinfo.param;
-using transfer.com.solviria.transfer.request.patientvisitinfo.service;
 using ZYUtilTools;
 using Model.AppointmentRegister;
 using Newtonsoft.Json;

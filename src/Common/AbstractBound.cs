@@ -9,9 +9,13 @@ namespace Common
     {
         protected HISDataObj hisDataObj;
 
+        /// <summary>能否继续处理：由页面创建并取得请求上下文后为true</summary>
+        protected bool isCound;
+
         protected AbstractBound(AbstractSubPage page)
         {
             hisDataObj = page.HISDataObj;
+            isCound = hisDataObj != null;
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Data;
 using Model;
 using ZYARSDAL.PRV;
 using ZYUtilTools;
@@ -7,7 +9,15 @@ namespace Common
     /// <summary>
     /// 系统用户业务
     /// </summary>
-    public class SystemUserBL : AbstractBLL
+    public interface ISystemUserBL
+    {
+        SystemUser GetSystemUserById(string userSysId);
+    }
+
+    /// <summary>
+    /// 系统用户业务
+    /// </summary>
+    public class SystemUserBL : AbstractBLL, ISystemUserBL
     {
         public SystemUserBL(HISDataObj hisDataObj)
             : base(hisDataObj)
@@ -16,6 +26,12 @@ namespace Common
         public SystemUser GetSystemUserById(string userSysId)
         {
             return GetDALInstance<ISystemUserDAL>().GetSystemUserById(userSysId);
+        }
+
+        /// <summary>从date起在该科室有出诊的医生</summary>
+        public DataSet GetDocInfosInSameDeptByDeptId(string deptId, DateTime date)
+        {
+            return GetDALInstance<ISystemUserDAL>().SelectDocInfosInSameDeptByDeptId(deptId, date);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
@@ -29,15 +30,15 @@ namespace ZYUtilTools
             }
         }
 
-        /// <summary>取参数的文本值；请求中没有该参数时为null</summary>
+        /// <summary>取参数的文本值；请求中没有该参数时抛出ArgumentException</summary>
         public string GetTextValue(string name)
         {
-            if (doc.DocumentElement == null)
+            XmlNodeList nodes = doc.DocumentElement == null ? null : doc.DocumentElement.GetElementsByTagName(name);
+            if (nodes == null || nodes.Count == 0)
             {
-                return null;
+                throw new ArgumentException("请求中没有参数" + name);
             }
-            XmlNodeList nodes = doc.DocumentElement.GetElementsByTagName(name);
-            return nodes.Count == 0 ? null : nodes[0].InnerText;
+            return nodes[0].InnerText;
         }
 
         /// <summary>取集合参数的各行：&lt;name&gt;&lt;row&gt;…&lt;/row&gt;…&lt;/name&gt;；请求中没有该参数时为空集合</summary>

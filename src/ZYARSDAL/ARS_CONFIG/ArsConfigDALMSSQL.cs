@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using ADOFactory;
 using ZYUtilTools;
 
@@ -23,6 +24,24 @@ namespace ZYARSDAL.ARS_CONFIG
             object value = ExecuteScalar("SELECT CONFIG_VALUE FROM ARS_CONFIG WHERE CONFIG_NAME=@configName AND NODE_NAME=@nodeName",
                 "@configName", configName, "@nodeName", nodeName);
             return value == null ? "" : value.ToString();
+        }
+
+        /// <summary>黑名单禁约时间段（配置组BlackListLimit）</summary>
+        public DataSet GetAllBlackListLimit()
+        {
+            return ExecuteDataSet("SELECT NODE_NAME, CONFIG_VALUE FROM ARS_CONFIG WHERE CONFIG_NAME='BlackListLimit' ORDER BY NODE_NAME");
+        }
+
+        /// <summary>保存预约提示信息</summary>
+        public bool saveMessage(string message)
+        {
+            return ExecuteNonQuery("INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES('AppointmentMessage', 'Message', @message)"
+                + " ON DUPLICATE KEY UPDATE CONFIG_VALUE=@message", "@message", message) > 0;
+        }
+
+        public string GetMessage()
+        {
+            return GetConfigValueForValue("AppointmentMessage", "Message");
         }
 
         public DateTime GetDateTimeNow()

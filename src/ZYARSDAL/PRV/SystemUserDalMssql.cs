@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using ADOFactory;
 using Model;
@@ -11,6 +12,8 @@ namespace ZYARSDAL.PRV
     public interface ISystemUserDAL
     {
         SystemUser GetSystemUserById(string userSysId);
+
+        DataSet SelectDocInfosInSameDeptByDeptId(string deptId, DateTime date);
     }
 
     public class SystemUserDalMssql : DataBase, ISystemUserDAL
@@ -39,6 +42,14 @@ namespace ZYARSDAL.PRV
                 HospitalId = row["HOSPITAL_ID"].ToString(),
                 IsInvalid = row["IS_INVALID"].ToString() == "1"
             };
+        }
+
+        /// <summary>从date起在该科室有出诊的医生（科室名为其本科室）</summary>
+        public DataSet SelectDocInfosInSameDeptByDeptId(string deptId, DateTime date)
+        {
+            return ExecuteDataSet("SELECT D.DOC_ID USER_SYS_ID, D.DOC_NAME UESR_NAME, P.DEPT_NAME, D.DEPT_ID FROM APPOINTMENT_DOC_INFO D LEFT JOIN APPOINTMENT_DEPT_INFO P ON P.DEPT_ID=D.DEPT_ID"
+                + " WHERE D.INVALID=0 AND EXISTS (SELECT 1 FROM OUT_WATCH_SCHEDULE W WHERE W.USER_SYS_ID=D.DOC_ID AND W.DEPT_ID=@deptId AND W.WATCH_SCHEDULE=0 AND W.WORK_DATE>=@date)"
+                + " ORDER BY D.ORDER_NO, D.DOC_ID", "@deptId", deptId, "@date", date.Date);
         }
     }
 }

@@ -1,0 +1,12 @@
+namespace Model
+{
+    /// <summary>
+    /// 医院
+    /// </summary>
+    public class Hospitals
+    {
+        public string HospitalId { get; set; }
+
+        public string HospitalName { get; set; }
+    }
+}
