@@ -39,16 +39,11 @@ namespace IXRANOR.Tests
         [Fact]
         public void WithTheInteropSwitchOnASavedDepartmentIsReportedToThePlatform()
         {
-            Site.Sql("UPDATE ARS_CONFIG SET CONFIG_VALUE='1' WHERE CONFIG_NAME='ARSHuLianHuTongServersConfig' AND NODE_NAME='IsOpen'");
-            try
+            using (Site.Setting("ARSHuLianHuTongServersConfig", "IsOpen", "1"))
             {
                 HISDataObj user = Now();
                 user.DeptId = "2402";
                 Assert.True(new FDeptInfo(user).InsertDeptInfo(new AppointmentDeptInfo { DeptId = "2402", DeptName = "口腔科", HospitalId = "1" }));
-            }
-            finally
-            {
-                Site.Sql("UPDATE ARS_CONFIG SET CONFIG_VALUE='0' WHERE CONFIG_NAME='ARSHuLianHuTongServersConfig' AND NODE_NAME='IsOpen'");
             }
             Assert.Contains("<organizationId>2402</organizationId>", (string)Site.Scalar("SELECT BODY FROM STUB_INTEROP_MESSAGE WHERE METHOD='OrganizationDetailQuery' ORDER BY AUTO_ID DESC LIMIT 1"));
         }
@@ -61,8 +56,7 @@ namespace IXRANOR.Tests
             FDeptInfo face = new FDeptInfo(Now());
 
             Assert.Equal(0, face.checkDian("06:10:00", "2403", null).Tables[0].Rows.Count);
-            Site.Sql("INSERT INTO ARS_CONFIG VALUES('AppointmentTimeLimit', 'OnlyDeptTimesDeptIdList', '2403')");
-            try
+            using (Site.Setting("AppointmentTimeLimit", "OnlyDeptTimesDeptIdList", "2403"))
             {
                 DataTable found = face.checkDian("06:10:00", "2403", null).Tables[0];
                 string autoId = found.Rows[0]["AUTO_ID"].ToString();
@@ -73,10 +67,6 @@ namespace IXRANOR.Tests
                 Assert.Equal("06:20:00", point["TIME_DIAN"]);
                 Assert.Equal("1", point["FIRST_OR_NOT"]);
                 Assert.Equal("06:20:00", bll.GetAllTime(true, "2403").Single().TimeDian);
-            }
-            finally
-            {
-                Site.Sql("DELETE FROM ARS_CONFIG WHERE CONFIG_NAME='AppointmentTimeLimit' AND NODE_NAME='OnlyDeptTimesDeptIdList'");
             }
         }
 
@@ -96,17 +86,14 @@ namespace IXRANOR.Tests
         public void TheBookingWindowFollowsTheSettingsAndListsWholeWeeks()
         {
             HISDataObj user = new HISDataObj(new DateTime(2027, 4, 5, 10, 0, 0));
-            Site.Sql("INSERT INTO ARS_CONFIG VALUES('AppointmentTimeLimit', 'IsCanAppointToday', '1'), ('AppointmentTimeLimit', 'DayNumCanAppointment', '9'), ('AppointmentTimeLimit', 'AdvancePlaybackTime', '24:00:00')");
-            try
+            using (Site.Setting("AppointmentTimeLimit", "IsCanAppointToday", "1"))
+            using (Site.Setting("AppointmentTimeLimit", "DayNumCanAppointment", "9"))
+            using (Site.Setting("AppointmentTimeLimit", "AdvancePlaybackTime", "24:00:00"))
             {
                 var dates = new System.Collections.Generic.List<ZYHISModel.ListDateInfo>();
                 new AppointmentDeptInfoBll(user).GetOutWatch("-1", "", "1", ref dates);
                 Assert.Equal(14, dates.Count);
                 Assert.Equal("2027-04-05", dates.First().dateStr);
-            }
-            finally
-            {
-                Site.Sql("DELETE FROM ARS_CONFIG WHERE CONFIG_NAME='AppointmentTimeLimit'");
             }
         }
 

@@ -43,16 +43,11 @@ namespace IXRANOR.Tests
         public void WithTheInteropSwitchOnANewDoctorIsReportedAndOneWithoutASystemUserIsRolledBack()
         {
             Site.Sql("INSERT INTO SYSTEM_USER(USER_SYS_ID, USER_ID, UESR_NAME, DEPT_ID) VALUES('2503', 'zhao', '赵医生', '25')");
-            Site.Sql("UPDATE ARS_CONFIG SET CONFIG_VALUE='1' WHERE CONFIG_NAME='ARSHuLianHuTongServersConfig' AND NODE_NAME='IsOpen'");
-            try
+            using (Site.Setting("ARSHuLianHuTongServersConfig", "IsOpen", "1"))
             {
                 FDocInfo face = new FDocInfo(Now());
                 Assert.True(face.DocInfo(new AppointmentDocInfo { DocId = "2503", DocName = "赵医生", DeptId = "25" }));
                 Assert.ThrowsAny<Exception>(() => face.DocInfo(new AppointmentDocInfo { DocId = "2504", DocName = "无人", DeptId = "25" }));
-            }
-            finally
-            {
-                Site.Sql("UPDATE ARS_CONFIG SET CONFIG_VALUE='0' WHERE CONFIG_NAME='ARSHuLianHuTongServersConfig' AND NODE_NAME='IsOpen'");
             }
             Assert.Null(Doc("2504"));
             for (int i = 0; i < 50 && Site.Scalar("SELECT 1 FROM STUB_INTEROP_MESSAGE WHERE METHOD='ProviderDetailsQuery' AND BODY LIKE '%<accountId>zhao</accountId>%'") == null; i++)

@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.Net.Http;
 using System.Security;
@@ -56,6 +57,30 @@ namespace IXRANOR.Tests
         public static object Scalar(string sql, params object[] parameters)
         {
             return new DataBase(null).ExecuteScalar(sql, parameters);
+        }
+
+        /// <summary>Sets one setting; disposing puts back what was there before.</summary>
+        public static IDisposable Setting(string configName, string nodeName, string value)
+        {
+            object before = Scalar("SELECT CONFIG_VALUE FROM ARS_CONFIG WHERE CONFIG_NAME=@c AND NODE_NAME=@n", "@c", configName, "@n", nodeName);
+            Sql("INSERT INTO ARS_CONFIG VALUES(@c, @n, @v) ON DUPLICATE KEY UPDATE CONFIG_VALUE=@v", "@c", configName, "@n", nodeName, "@v", value);
+            return new Restore(() => Sql(before == null ? "DELETE FROM ARS_CONFIG WHERE CONFIG_NAME=@c AND NODE_NAME=@n" : "UPDATE ARS_CONFIG SET CONFIG_VALUE=@v WHERE CONFIG_NAME=@c AND NODE_NAME=@n",
+                "@c", configName, "@n", nodeName, "@v", before));
+        }
+
+        private class Restore : IDisposable
+        {
+            private readonly Action undo;
+
+            public Restore(Action undo)
+            {
+                this.undo = undo;
+            }
+
+            public void Dispose()
+            {
+                undo();
+            }
         }
     }
 }
