@@ -1281,7 +1281,7 @@ namespace IXRANOR
                     this.hisDataObj = new ZYUtilTools.HISDataObj(default(DateTime));
                 }
                 PatAppointmentInfoBll pai = new PatAppointmentInfoBll(this.hisDataObj);
-                Model.OutPAT outPat = pai.GetOutPatInfoByOutPatId(inPatId);
+                Model.OutPAT outPat = pai.GetOutPatInfoByInPatId(inPatId);
                 if (outPat != null)
                 {
                     outPatCode = outPat.OutPatCode.ToString();
