@@ -15,9 +15,13 @@ INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
   ('SpExecInHospitalInsertAppointmentSMS', 'SPName', 'SP_IN_HOSPITAL_INSERT_APPOINTMENT_SMS'),
   ('ARSHuLianHuTongServersConfig_NEW', 'IsOpen', '0'),
   ('ARSHuLianHuTongServersConfig_NEW', 'HlHtWebServersUrl_NEW', 'http://127.0.0.1:8080/stubs/Interop.ashx'),
-  ('DataEffectivenessValidationCheckConfig', 'MaxCount', '1,3,5,3'),
+  ('DataEffectivenessValidationCheckConfig', 'MaxCount', '2,3,5,3'),
   ('DataEffectivenessValidationCheckConfig', 'DaysSpan', '1,1,7,30'),
   ('AppointmentTimeLimit', 'BlacklistTimeSet', '1,30,3'),
   ('AppointmentTimeLimit', 'AppointmentTimeDayBeforeLimit', '0,1,17:00:00');
 
 INSERT INTO APPOINT_TYPE(AUTO_ID, APPOINT_TYPE_NAME) VALUES (1, '初诊'), (2, '复诊');
+
+INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
+  ('AppointmentConfig', 'newHisWebUrlIp', '127.0.0.1:8080'),
+  ('AppointmentConfig', 'IsOpenClinicPay', '0');

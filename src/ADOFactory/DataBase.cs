@@ -71,10 +71,14 @@ namespace ADOFactory
 
         private T Run<T>(string sql, object[] parameters, Func<IDbCommand, T> work)
         {
-            MySqlConnection own = transfer == null ? OpenConnection() : null;
+            IDbCommand command = transfer == null ? null : transfer.CreateCommand();
+            MySqlConnection own = command == null ? OpenConnection() : null;
             try
             {
-                IDbCommand command = own != null ? own.CreateCommand() : transfer.CreateCommand();
+                if (own != null)
+                {
+                    command = own.CreateCommand();
+                }
                 command.CommandText = sql;
                 for (int i = 0; i + 1 < parameters.Length; i += 2)
                 {

@@ -85,7 +85,7 @@ namespace IXRANOR.ARS
         public string InsertPatInfoForUnHasCard(RegisterInfo model, string phoneOrTel, string DeptId)
         {
             bool falg = true;
-            PatAppointmentInfoBll patApp = new PatAppointmentInfoBll(hisDataObj);
+            PatAppointmentInfoBll patApp = new PatAppointmentInfoBll(transfer = transfer ?? new Transfer(), hisDataObj);
             GetIdBLL getId = new GetIdBLL(hisDataObj);
             // The booking id is the text "30" followed by the id from GetIdByTypeForAppoint,
             // parsed as an int; for example a sequence value of 1234 gives 301234. int.Parse
@@ -372,7 +372,7 @@ namespace IXRANOR.ARS
         public string InsertPatInfoForHasCard(RegisterInfo model, string phoneOrTel, string DeptId)
         {
             bool falg = true;
-            PatAppointmentInfoBll patApp = new PatAppointmentInfoBll(hisDataObj);
+            PatAppointmentInfoBll patApp = new PatAppointmentInfoBll(transfer = transfer ?? new Transfer(), hisDataObj);
             // Unlike the cardless path, the id generator here shares this.transfer, so the id
             // allocation may take part in the same transaction.
             GetIdBLL getId = new GetIdBLL(this.transfer, hisDataObj);
@@ -523,7 +523,6 @@ namespace IXRANOR.ARS
         public bool SendSMS()
         {
             PatAppointmentInfoBll patApp = new PatAppointmentInfoBll(hisDataObj);
-            WebSericeForSMS SMS = new WebSericeForSMS(hisDataObj);
             // Tomorrow's rows already carry the finished message text, so no template is built
             // here.
             DataSet ds = patApp.GetArsPatsForTomorrow();
@@ -535,6 +534,8 @@ namespace IXRANOR.ARS
                 {
                     for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                     {
+                        // A sender of its own for each message: a sender keeps the message it posts until its callback runs.
+                        WebSericeForSMS SMS = new WebSericeForSMS(hisDataObj);
                         SMS.MessageSendTomorrow(ds.Tables[0].Rows[i]["TEL_PHONE"].ToString(), ds.Tables[0].Rows[i]["SMS_MESSAGE"].ToString(), Convert.ToInt32(ds.Tables[0].Rows[i]["APPOINTMENT_SOURCE"]), ds.Tables[0].Rows[i]["MEMO"].ToString(), ds.Tables[0].Rows[i]["REGISTER_ID"].ToString());
                     }
                 }

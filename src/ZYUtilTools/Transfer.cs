@@ -9,7 +9,7 @@ namespace ZYUtilTools
     /// </summary>
     public interface ITransfer
     {
-        /// <summary>在事务的连接上创建命令（首次使用时打开连接并开始事务）</summary>
+        /// <summary>在事务的连接上创建命令（首次使用时打开连接并开始事务）；事务提交或回滚之后为null</summary>
         IDbCommand CreateCommand();
 
         /// <summary>提交事务，成功返回true</summary>
@@ -26,9 +26,14 @@ namespace ZYUtilTools
     {
         private MySqlConnection connection;
         private MySqlTransaction transaction;
+        private bool finished;
 
         public IDbCommand CreateCommand()
         {
+            if (finished)
+            {
+                return null;
+            }
             if (transaction == null)
             {
                 connection = ADOFactory.DataBase.OpenConnection();
@@ -77,6 +82,7 @@ namespace ZYUtilTools
 
         private void Close()
         {
+            finished = true;
             if (connection != null)
             {
                 connection.Dispose();

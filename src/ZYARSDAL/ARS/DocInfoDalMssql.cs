@@ -184,31 +184,31 @@ namespace ZYARSDAL.ARS
 
         #region 号源
         /// <summary>
-        /// 日期段[strDate, endDate)内科室（-1为全部）或医生的号源：表0每位医生每天每诊时的出诊计划及其时间点，表1诊时，
+        /// 日期段[strDate, endDate]（按日期，两端都含）内科室（-1为全部）或医生的号源：表0每位医生每天每诊时的出诊计划及其时间点，表1诊时，
         /// 表2与表3时间段内被预约的时间点，表4各诊时已预约的患者姓名
         /// </summary>
         public DataSet GetDocAppointSchedule(string deptId, string docId, string strDate, string endDate, int appointmentType, string setAppointmentLimitsByType, string isOnlyDeptTimes)
         {
             const string Filter = " AND (@deptId='-1' OR W.DEPT_ID=@deptId) AND (IFNULL(@docId, '') IN ('', '-1') OR W.USER_SYS_ID=@docId)";
-            const string Bookings = "SELECT R.DOC_ID, R.REGISTER_TIME2 DATE_TIME, R.TIME_DIAN_ID FROM ARS_APPOINTMENT_REGISTER R WHERE R.INVALID<>1 AND R.REGISTER_TIME2>=DATE(@strDate) AND R.REGISTER_TIME2<DATE(@endDate)"
+            const string Bookings = "SELECT R.DOC_ID, R.REGISTER_TIME2 DATE_TIME, R.TIME_DIAN_ID FROM ARS_APPOINTMENT_REGISTER R WHERE R.INVALID<>1 AND R.REGISTER_TIME2>=DATE(@strDate) AND R.REGISTER_TIME2<DATE_ADD(DATE(@endDate), INTERVAL 1 DAY)"
                 + " AND (@deptId='-1' OR R.DEPT_ID=@deptId) AND (IFNULL(@docId, '') IN ('', '-1') OR R.DOC_ID=@docId);";
             return ExecuteDataSet("SELECT D.ORDER_NO, W.USER_SYS_ID, D.DOC_NAME UESR_NAME, P.DEPT_NAME, W.DEPT_ID, DATE_FORMAT(W.WORK_DATE, '%Y-%m-%d') WORK_DATE, W.CYCLE_ID,"
                 + " IFNULL((SELECT GROUP_CONCAT(T.AUTO_ID ORDER BY T.TIME_DIAN) FROM APPOINTMENT_TIME T WHERE " + SchedulePoints + "), '') TIME_DIAN_ID_STR, W.APPOINTMENT_LIMITS, W.WATCH_SCHEDULE"
                 + " FROM OUT_WATCH_SCHEDULE W JOIN OUT_CYCLE C ON C.CYCLE_ID=W.CYCLE_ID JOIN APPOINTMENT_DOC_INFO D ON D.DOC_ID=W.USER_SYS_ID LEFT JOIN APPOINTMENT_DEPT_INFO P ON P.DEPT_ID=W.DEPT_ID"
-                + " WHERE W.WORK_DATE>=DATE(@strDate) AND W.WORK_DATE<DATE(@endDate)" + Filter + ";"
+                + " WHERE W.WORK_DATE>=DATE(@strDate) AND W.WORK_DATE<=DATE(@endDate)" + Filter + ";"
                 + Cycles + ";" + Bookings + Bookings
                 + "SELECT R.DOC_ID, DATE_FORMAT(W.WORK_DATE, '%Y-%m-%d') WORK_DATE, W.CYCLE_ID, IFNULL(N.REGISTER_NAME, B.OUT_PAT_NAME) OUT_PAT_NAME"
                 + " FROM OUT_WATCH_SCHEDULE W JOIN OUT_CYCLE C ON C.CYCLE_ID=W.CYCLE_ID JOIN ARS_APPOINTMENT_REGISTER R ON " + ScheduleBookings
                 + " LEFT JOIN REGISTER_NO_CARD N ON N.REGISTER_ID=R.REGISTER_ID LEFT JOIN REGISTER_BOOK_ARS B ON B.REGISTER_ID=R.REGISTER_ID"
-                + " WHERE W.WORK_DATE>=DATE(@strDate) AND W.WORK_DATE<DATE(@endDate)" + Filter + " ORDER BY R.REGISTER_TIME2",
+                + " WHERE W.WORK_DATE>=DATE(@strDate) AND W.WORK_DATE<=DATE(@endDate)" + Filter + " ORDER BY R.REGISTER_TIME2",
                 "@deptId", deptId, "@docId", docId, "@strDate", strDate, "@endDate", endDate, "@onlyDeptTimes", isOnlyDeptTimes);
         }
 
-        /// <summary>不按出诊计划的号源：表0诊时，表1医生在日期段[strDate, endDate)内被预约的时间点，表2医生在科室可用的时间点</summary>
+        /// <summary>不按出诊计划的号源：表0诊时，表1医生在日期段[strDate, endDate]内被预约的时间点，表2医生在科室可用的时间点</summary>
         public DataSet GetDocAppointSchedule(string deptId, string docId, string strDate, string endDate, string isOnlyDeptTimes)
         {
             return ExecuteDataSet(Cycles + ";"
-                + "SELECT R.REGISTER_TIME2 DATE_TIME, R.TIME_DIAN_ID FROM ARS_APPOINTMENT_REGISTER R WHERE R.DOC_ID=@docId AND R.INVALID<>1 AND R.REGISTER_TIME2>=DATE(@strDate) AND R.REGISTER_TIME2<DATE(@endDate);"
+                + "SELECT R.REGISTER_TIME2 DATE_TIME, R.TIME_DIAN_ID FROM ARS_APPOINTMENT_REGISTER R WHERE R.DOC_ID=@docId AND R.INVALID<>1 AND R.REGISTER_TIME2>=DATE(@strDate) AND R.REGISTER_TIME2<DATE_ADD(DATE(@endDate), INTERVAL 1 DAY);"
                 + "SELECT T.AUTO_ID, TIME_FORMAT(T.TIME_DIAN, '%H:%i:%s') TIME_DIAN FROM APPOINTMENT_TIME T WHERE T.ON_OR_OFF='1' AND T.DOC_ID IN (@docId, '0')"
                 + " AND T.DEPT_ID=IF(FIND_IN_SET(@deptId, IFNULL(@onlyDeptTimes, '')) > 0, @deptId, '0') ORDER BY T.TIME_DIAN",
                 "@deptId", deptId, "@docId", docId, "@strDate", strDate, "@endDate", endDate, "@onlyDeptTimes", isOnlyDeptTimes);
