@@ -25,3 +25,8 @@ INSERT INTO APPOINT_TYPE(AUTO_ID, APPOINT_TYPE_NAME) VALUES (1, '初诊'), (2, '
 INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
   ('AppointmentConfig', 'newHisWebUrlIp', '127.0.0.1:8080'),
   ('AppointmentConfig', 'IsOpenClinicPay', '0');
+
+INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
+  ('AppointmentConfig', 'GetPatInfoWebSericeURL', 'http://127.0.0.1:8080/stubs/WeChatPatInfo.ashx'),
+  ('AppointmentConfig', 'GetPatCardWebSericeURL', 'http://127.0.0.1:8080/stubs/WeChatPatCard.ashx'),
+  ('AppointmentConfig', 'AppRegPayWebSericeURL', 'http://127.0.0.1:8080/stubs/WeChatPay.ashx');

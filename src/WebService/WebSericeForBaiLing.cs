@@ -46,10 +46,14 @@ namespace IXRANOR.WebService
 
         private void LoadWebSericeURL()
         {
-            // The prepayment URL is fixed in code, while the other two come from config.
+            // All three come from config; the prepayment address written here is used when its setting is empty.
             WebSericeURLGetPatInfo = ConfigARS.GetConfigValueForValue("AppointmentConfig", "GetPatInfoWebSericeURL");
             WebSericeURLGetPatCard = ConfigARS.GetConfigValueForValue("AppointmentConfig", "GetPatCardWebSericeURL");
-            WebSericeURLAppRegPay = "http://203.0.113.29:8080/imessage/wechat/pay/pay.html";
+            WebSericeURLAppRegPay = ConfigARS.GetConfigValueForValue("AppointmentConfig", "AppRegPayWebSericeURL");
+            if (WebSericeURLAppRegPay == "")
+            {
+                WebSericeURLAppRegPay = "http://203.0.113.29:8080/imessage/wechat/pay/pay.html";
+            }
         }
 
         /// <summary>

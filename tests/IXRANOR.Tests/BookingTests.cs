@@ -97,6 +97,12 @@ namespace IXRANOR.Tests
             Assert.Contains("甲，您预约了", Sms("13900000741", 1).Single());
             Assert.Contains("乙，您预约了", Sms("13900000742", 1).Single());
             Assert.Empty(Sms("13900000743", 0));
+
+            using (Site.Setting("AppointmentConfig", "InHospitalSMSServices", "1"))
+            {
+                Assert.Equal("1", site.Post("AppointmentPatInfo.aspx", "RegularSMSending").Element("result").Value);
+            }
+            Assert.Equal(2, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM IN_HOSPITAL_SMS WHERE TEL_PHONE IN ('13900000741', '13900000742')")));
         }
 
         [Fact]

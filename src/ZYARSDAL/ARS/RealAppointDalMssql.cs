@@ -26,8 +26,8 @@ namespace ZYARSDAL.ARS
 
         private static readonly string CardHalf = string.Format(AppointColumns, "A.OUT_PAT_NAME", "A.APPOINTER_PHONE", "''", "''", "''") + " FROM REGISTER_BOOK_ARS A" + AppointJoins;
 
-        /// <summary>预约患者（卡号或身份证号相同）的条件：registerType为1按卡号，2按身份证号</summary>
-        private const string PatientWhere = " IF(@registerType='1', CARD_ID, IDNUMBER)=@value";
+        /// <summary>预约患者（卡号或身份证号相同）的条件：registerType为1按卡号，2按身份证号；空号码不指任何人</summary>
+        private const string PatientWhere = " IF(@registerType='1', CARD_ID, IDNUMBER)=@value AND IFNULL(@value, '')<>''";
 
         public RealAppointDalMssql(ITransfer transfer)
             : base(transfer)
@@ -55,9 +55,12 @@ namespace ZYARSDAL.ARS
         public DataSet SelectASInfo(string sqlWhereCondition, string sqlWhereUnion, string sqlWhereUnionH, string sqlWhereCondition1, string[] paramStrsValue, string isOpenNewMZJH, string showBalance)
         {
             string[] names = { "@registerId", "@idCard", "@dt1", "@dt2", "@detpId", "@typ", "@timeType", "@appointmentTel", "@patIdCard", "@docId", "@appointmentType", "@PatName", "@PatCardCode", "@Operator" };
+            // “IN (@patIdCard)”取带引号的身份证号列表（'a','b'）：每个号码各成一个参数
+            string[] idCards = (paramStrsValue[8] ?? "").Split(',').Select(id => id.Trim().Trim('\'')).ToArray();
+            string idCardList = "IN (" + string.Join(", ", idCards.Select((id, i) => "@patIdCard" + i)) + ")";
             string condition = FromTSql(sqlWhereCondition + sqlWhereCondition1);
-            return ExecuteDataSet(NoCardHalf + condition + FromTSql(sqlWhereUnionH) + " UNION ALL " + CardHalf + condition + FromTSql(sqlWhereUnion) + " ORDER BY REGISTER_TIME2 DESC",
-                names.Select((name, i) => new object[] { name, paramStrsValue[i] }).SelectMany(pair => pair).ToArray());
+            return ExecuteDataSet((NoCardHalf + condition + FromTSql(sqlWhereUnionH) + " UNION ALL " + CardHalf + condition + FromTSql(sqlWhereUnion) + " ORDER BY REGISTER_TIME2 DESC").Replace("IN (@patIdCard)", idCardList),
+                names.Select((name, i) => new object[] { name, paramStrsValue[i] }).Concat(idCards.Select((id, i) => new object[] { "@patIdCard" + i, id })).SelectMany(pair => pair).ToArray());
         }
 
         /// <summary>按预约（别名AA）条件查询预约与患者</summary>
