@@ -30,3 +30,15 @@ INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
   ('AppointmentConfig', 'GetPatInfoWebSericeURL', 'http://127.0.0.1:8080/stubs/WeChatPatInfo.ashx'),
   ('AppointmentConfig', 'GetPatCardWebSericeURL', 'http://127.0.0.1:8080/stubs/WeChatPatCard.ashx'),
   ('AppointmentConfig', 'AppRegPayWebSericeURL', 'http://127.0.0.1:8080/stubs/WeChatPay.ashx');
+
+INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
+  ('ARSServiceWanDa', 'LoginWebUrl', 'http://127.0.0.1:8080/stubs/jmsyyptlogin.asmx'),
+  ('ARSServiceWanDa', 'GuestWebUrl', 'http://127.0.0.1:8080/stubs/jmsyyptguest.asmx'),
+  ('ExchangeDateWangYi', 'pushMessageUrl', 'http://127.0.0.1:8080/stubs/PushMessage.ashx');
+
+-- 本院在区域预约平台上的帐户
+INSERT INTO ARS_CONFIG(CONFIG_NAME, NODE_NAME, CONFIG_VALUE) VALUES
+  ('ARSServiceWanDa', 'loginJgdm', 'H001'),
+  ('ARSServiceWanDa', 'loginZhlx', '1'),
+  ('ARSServiceWanDa', 'loginZhm', 'ars'),
+  ('ARSServiceWanDa', 'loginMm', 'ars');

@@ -14,10 +14,10 @@ namespace Common
             : base(hisDataObj)
         { }
 
-        /// <summary>医院；没有为null</summary>
+        /// <summary>医院（空为第一所）；没有为null</summary>
         public Hospitals GetHospital(string hospitalId)
         {
-            DataTable table = GetHospitalList(hospitalId ?? "-1").Tables[0];
+            DataTable table = GetHospitalList(hospitalId).Tables[0];
             return table.Rows.Count == 0 ? null : new Hospitals { HospitalId = table.Rows[0]["HOSPITAL_ID"].ToString(), HospitalName = table.Rows[0]["HOSPITAL_NAME"].ToString() };
         }
 

@@ -18,7 +18,7 @@ namespace IXRANOR.Tests
         /// <summary>A hospital, a department with one doctor, a signed-in user of that department and an afternoon cycle; returns the cycle id.</summary>
         private static string Setup(string deptId, string docId)
         {
-            Site.Sql("INSERT IGNORE INTO HOSPITAL(HOSPITAL_ID, HOSPITAL_NAME) VALUES('1', '一院')");
+            Site.Sql("INSERT IGNORE INTO HOSPITAL(HOSPITAL_ID, HOSPITAL_NAME, HOSPITAL_ALIAS) VALUES('1', '第一医院', '一院')");
             Site.Sql("INSERT INTO APPOINTMENT_DEPT_INFO(DEPT_ID, DEPT_NAME, HOSPITAL_ID) VALUES(@d, '科室', '1')", "@d", deptId);
             Site.Sql("INSERT INTO APPOINTMENT_DOC_INFO(DOC_ID, DOC_NAME, DEPT_ID) VALUES(@doc, '医生', @d)", "@doc", docId, "@d", deptId);
             Site.Sql("INSERT INTO SYSTEM_USER(USER_SYS_ID, UESR_NAME, DEPT_ID, HOSPITAL_ID) VALUES(@u, '排班员', @d, '1')", "@u", "u" + docId, "@d", deptId);

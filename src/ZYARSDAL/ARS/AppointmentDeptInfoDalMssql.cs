@@ -13,7 +13,7 @@ namespace ZYARSDAL.ARS
 {
     public class AppointmentDeptInfoDalMssql : DataBase, IDeptInfo
     {
-        private const string DeptColumns = "DEPT_ID, DEPT_NAME, HOSPITAL_ID, INPUT_CODE, DEPT_ALIAS_NAME, DEPT_CLASS_ID, PARENT_DEPT_ID, FLAG_SPECIAL, CLINC_AREA_ID, DEPT_ADDRESS, DEPT_DESCRIPTION, TRIAGE_NAME, ORDER_NO, INVALID";
+        private const string DeptColumns = "DEPT_ID, DEPT_NAME, HOSPITAL_ID, INPUT_CODE, DEPT_ALIAS_NAME, DEPT_CLASS_ID, PARENT_DEPT_ID, FLAG_SPECIAL, CLINC_AREA_ID, DEPT_ADDRESS, DEPT_DESCRIPTION, TRIAGE_NAME, ORDER_NO, INVALID, DEPT_CODE";
         private const string TimeColumns = "AUTO_ID, TIME_FORMAT(TIME_DIAN, '%H:%i:%s') TIME_DIAN, DEPT_ID, DOC_ID, TIME_DESCRIPTION, FIRST_OR_NOT, ON_OR_OFF";
 
         public AppointmentDeptInfoDalMssql()
@@ -80,6 +80,12 @@ namespace ZYARSDAL.ARS
         public DataSet SelectDeptInfoList()
         {
             return ExecuteDataSet("SELECT DEPT_ID, DEPT_NAME FROM APPOINTMENT_DEPT_INFO WHERE INVALID=0 ORDER BY ORDER_NO, DEPT_ID");
+        }
+
+        /// <summary>平台科室编码对应的科室</summary>
+        public DataSet SelectDeptByCode(string deptCode)
+        {
+            return ExecuteDataSet("SELECT " + DeptColumns + " FROM APPOINTMENT_DEPT_INFO WHERE DEPT_CODE=@code", "@code", deptCode);
         }
 
         /// <summary>科室维护列表：全部科室及其类别名称</summary>
@@ -265,6 +271,15 @@ namespace ZYARSDAL.ARS
             return ExecuteDataSet("SELECT " + TimeColumns + " FROM APPOINTMENT_TIME WHERE ON_OR_OFF='1' AND DOC_ID IN (@docId, '0')"
                 + " AND DEPT_ID IN ('0', (SELECT DEPT_ID FROM APPOINTMENT_DOC_INFO WHERE DOC_ID=@docId))" + whereCase + " ORDER BY TIME_DIAN",
                 "@docId", docId);
+        }
+
+        /// <summary>出诊计划尚未被预约的时间点（TIME_DIAN为“HH:mm:ss”）</summary>
+        public DataSet SelectAppointTimesCanUse(string watchScheduleId, string onlyDeptTimes)
+        {
+            return ExecuteDataSet("SELECT T.AUTO_ID, TIME_FORMAT(T.TIME_DIAN, '%H:%i:%s') TIME_DIAN FROM OUT_WATCH_SCHEDULE W JOIN OUT_CYCLE C ON C.CYCLE_ID=W.CYCLE_ID"
+                + " JOIN APPOINTMENT_TIME T ON " + DocInfoDalMssql.SchedulePoints + " WHERE W.WATCH_SCHEDULE_ID=@id"
+                + " AND NOT EXISTS (SELECT 1 FROM ARS_APPOINTMENT_REGISTER R WHERE " + DocInfoDalMssql.ScheduleBookings + " AND R.TIME_DIAN_ID=T.AUTO_ID) ORDER BY T.TIME_DIAN",
+                "@id", watchScheduleId, "@onlyDeptTimes", onlyDeptTimes);
         }
 
         /// <summary>全部可用时间点：isOnly时取本科室的，否则取通用的</summary>

@@ -34,6 +34,8 @@ namespace ZYARSDAL.ARS
 
         DataSet SelectDeptInfoList();
 
+        DataSet SelectDeptByCode(string deptCode);
+
         DataSet selectDept();
 
         int selectDeptAreaID();
@@ -85,6 +87,8 @@ namespace ZYARSDAL.ARS
         DataSet checkDian(string timeDian, string deptId, string docId, string onlyDeptTimes);
 
         DataSet SelectTimeByWorkTime(string whereCase, string docId, string date);
+
+        DataSet SelectAppointTimesCanUse(string watchScheduleId, string onlyDeptTimes);
 
         List<AppointmentTime> SelectAllTime(bool isOnly, string deptId);
 

@@ -34,12 +34,14 @@ namespace ZYHISDAL.ARS
                 "@id", appointmentId, "@idCard", idCard, "@name", name, "@sex", sex, "@birth", birth, "@pro", pro, "@address", address, "@unit", unit, "@phone", phone, "@tel", tel) > 0;
         }
 
-        /// <summary>科室当天时刻段[startTimeDian, endTimeDian)内第一个未被本科室预约占用的开放时间点；没有为空串</summary>
+        /// <summary>科室当天时刻段[startTimeDian, endTimeDian)内第一个未被本科室预约占用的开放时间点（只用本科室时间点的科室取本科室的，其他取通用的）；没有为空串</summary>
         public string selectTimeDianIdByDeptId(string deptId, string startTimeDian, string endTimeDian, string date)
         {
-            object id = ExecuteScalar("SELECT T.AUTO_ID FROM APPOINTMENT_TIME T WHERE T.ON_OR_OFF='1' AND T.DEPT_ID IN (@deptId, '0') AND T.TIME_DIAN>=TIME(@start) AND T.TIME_DIAN<TIME(@end)"
+            object id = ExecuteScalar("SELECT T.AUTO_ID FROM APPOINTMENT_TIME T WHERE T.ON_OR_OFF='1' AND T.DEPT_ID=IF(FIND_IN_SET(@deptId, @onlyDeptTimes) > 0, @deptId, '0')"
+                + " AND T.TIME_DIAN>=TIME(@start) AND T.TIME_DIAN<TIME(@end)"
                 + " AND NOT EXISTS (SELECT 1 FROM ARS_APPOINTMENT_REGISTER R WHERE R.DEPT_ID=@deptId AND R.TIME_DIAN_ID=T.AUTO_ID AND DATE(R.REGISTER_TIME2)=DATE(@date) AND R.INVALID<>1)"
-                + " ORDER BY T.TIME_DIAN LIMIT 1", "@deptId", deptId, "@start", startTimeDian, "@end", endTimeDian, "@date", date);
+                + " ORDER BY T.TIME_DIAN LIMIT 1", "@deptId", deptId, "@start", startTimeDian, "@end", endTimeDian, "@date", date,
+                "@onlyDeptTimes", IXRANOR.ConfigARS.GetConfigValueForValue("AppointmentTimeLimit", "OnlyDeptTimesDeptIdList"));
             return id == null ? "" : id.ToString();
         }
 
