@@ -49,6 +49,13 @@ namespace IXRANOR.Tests
             JObject perDoctor = JObject.Parse(Post("SelectAPCount", "dt1", d, "dt2", d).Element("asInfo").Value);
             Assert.Contains(perDoctor["rows"], r => (string)r["DOC_NAME"] == "医生8101" && (string)r["PEN"] == "2");
 
+            string excel = site.Get("AppointmentPatInfoForExcel.aspx?register_Id=&idCard=&dt1=" + d + "&dt2=" + d + "%2023:59:59&deptId=81&docId=&typ=2&timeType=1"
+                + "&PatTelephone=&PatIdCard=&appointmentType=-1&Operator=&PatName=&PatCardCode=");
+            string[] lines = excel.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal("REGISTER_ID\tREGISTER_NAME", string.Join("\t", lines[0].Split('\t').Take(2)));
+            Assert.Equal(new[] { "810002\t钱二", "810001\t钱一" }, lines.Skip(1).Select(l => string.Join("\t", l.Split('\t').Take(2))));
+            Assert.EndsWith("08:30:00 上午", lines[1].Split('\t')[8]);
+
             JObject noCard = JObject.Parse(Post("GetNoCardInfoByRegisterId", "RegisterId", "", "IdentityId", "440101199001010811").Element("asInfo").Value);
             Assert.Equal("810001", (string)noCard["rows"].Single()["REGISTER_ID"]);
             Assert.Equal("钱二", Post("GetpPatInfoByRegisterId", "registerId", "810002").Element("patinfo").Element("row").Element("REGISTER_NAME").Value);

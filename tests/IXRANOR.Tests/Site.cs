@@ -26,6 +26,12 @@ namespace IXRANOR.Tests
             return this;
         }
 
+        /// <summary>GET a page; the reply as text.</summary>
+        public string Get(string pageAndQuery)
+        {
+            return client.GetStringAsync(Url + pageAndQuery).Result;
+        }
+
         /// <summary>POST /Page.aspx?para=… with &lt;root&gt; holding one element per pair (name, value, …); the reply's root.</summary>
         public XElement Post(string page, string para, params string[] pairs)
         {
