@@ -69,6 +69,13 @@ namespace ADOFactory
             });
         }
 
+        /// <summary>交换表中两行（按键列）的排序号ORDER_NO；两行都在时为true</summary>
+        protected bool SwapOrderNo(string table, string key, string id1, string id2)
+        {
+            return ExecuteNonQuery("UPDATE " + table + " T JOIN (SELECT (SELECT ORDER_NO FROM " + table + " WHERE " + key + "=@id1) O1, (SELECT ORDER_NO FROM " + table + " WHERE " + key + "=@id2) O2) X"
+                + " SET T.ORDER_NO=IF(T." + key + "=@id1, X.O2, X.O1) WHERE T." + key + " IN (@id1, @id2)", "@id1", id1, "@id2", id2) > 1;
+        }
+
         private T Run<T>(string sql, object[] parameters, Func<IDbCommand, T> work)
         {
             IDbCommand command = transfer == null ? null : transfer.CreateCommand();

@@ -1,15 +1,17 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using ZYUtilTools;
 
 namespace Common
 {
     /// <summary>
-    /// 数据访问类工厂：取实现接口的数据访问类
+    /// 数据访问类工厂：取实现接口的数据访问类（每个接口只查找一次实现类）
     /// </summary>
     public class ClassBuilder
     {
         private static readonly ClassBuilder instance = new ClassBuilder();
+        private static readonly ConcurrentDictionary<Type, Type> implementations = new ConcurrentDictionary<Type, Type>();
 
         public static ClassBuilder GetInstance()
         {
@@ -25,7 +27,7 @@ namespace Common
         /// <summary>取实现接口T的数据访问类，命令在给定事务单元上执行</summary>
         public T GetClass<T>(ITransfer transfer)
         {
-            Type type = typeof(T).Assembly.GetTypes().First(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t));
+            Type type = implementations.GetOrAdd(typeof(T), contract => contract.Assembly.GetTypes().First(t => t.IsClass && !t.IsAbstract && contract.IsAssignableFrom(t)));
             return (T)Activator.CreateInstance(type, transfer);
         }
     }

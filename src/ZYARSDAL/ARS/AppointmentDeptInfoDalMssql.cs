@@ -111,7 +111,7 @@ namespace ZYARSDAL.ARS
 
         public bool ChangeDeptOrderNo(string deptId1, string deptId2)
         {
-            return SwapOrderNo(this, "APPOINTMENT_DEPT_INFO", "DEPT_ID", deptId1, deptId2);
+            return SwapOrderNo("APPOINTMENT_DEPT_INFO", "DEPT_ID", deptId1, deptId2);
         }
 
         /// <summary>科室下是否有医生</summary>
@@ -170,7 +170,7 @@ namespace ZYARSDAL.ARS
 
         public bool ChangeDeptTypeOrderNo(string deptClassId1, string deptClassId2)
         {
-            return SwapOrderNo(this, "APPOINTMENT_DEPT_CLASS", "DEPT_CLASS_ID", deptClassId1, deptClassId2);
+            return SwapOrderNo("APPOINTMENT_DEPT_CLASS", "DEPT_CLASS_ID", deptClassId1, deptClassId2);
         }
 
         /// <summary>是否有科室属于该类别</summary>
@@ -436,12 +436,5 @@ namespace ZYARSDAL.ARS
             return ExecuteScalar("SELECT 1 FROM MESSAGE_CUSTOM WHERE DEPT_ID=@deptId", "@deptId", deptId) != null;
         }
         #endregion
-
-        /// <summary>交换两行的排序号</summary>
-        internal static bool SwapOrderNo(DataBase db, string table, string key, string id1, string id2)
-        {
-            return db.ExecuteNonQuery("UPDATE " + table + " T JOIN (SELECT (SELECT ORDER_NO FROM " + table + " WHERE " + key + "=@id1) O1, (SELECT ORDER_NO FROM " + table + " WHERE " + key + "=@id2) O2) X"
-                + " SET T.ORDER_NO=IF(T." + key + "=@id1, X.O2, X.O1) WHERE T." + key + " IN (@id1, @id2)", "@id1", id1, "@id2", id2) > 1;
-        }
     }
 }

@@ -119,7 +119,7 @@ namespace ZYARSDAL.ARS
 
         public bool ChangeOrderNo(string docId1, string docId2, string deptId)
         {
-            return AppointmentDeptInfoDalMssql.SwapOrderNo(this, "APPOINTMENT_DOC_INFO", "DOC_ID", docId1, docId2);
+            return SwapOrderNo("APPOINTMENT_DOC_INFO", "DOC_ID", docId1, docId2);
         }
 
         /// <summary>医生排到科室最前</summary>
@@ -160,7 +160,7 @@ namespace ZYARSDAL.ARS
 
         public bool ChangeDocTypeOrderNo(string docClassId1, string docClassId2)
         {
-            return AppointmentDeptInfoDalMssql.SwapOrderNo(this, "APPOINTMENT_DOC_CLASS", "DOC_CLASS_ID", docClassId1, docClassId2);
+            return SwapOrderNo("APPOINTMENT_DOC_CLASS", "DOC_CLASS_ID", docClassId1, docClassId2);
         }
 
         /// <summary>是否有医生属于该类别</summary>
