@@ -68,6 +68,7 @@ namespace IXRANOR
             // 2024-03-01 08:30:15.742 becomes 08:30:15.
             model.RegisterTime2 = Convert.ToDateTime(model.RegisterTime2.ToString("yyyy-MM-dd HH:mm:ss"));
             RealAppointDalMssql dalRealAppoint = new RealAppointDalMssql(transfer);
+            dalRealAppoint.HisDataObj = hisDataObj;
             return dalRealAppoint.InsertRealCountForDoc(model);
         }
         #endregion

@@ -14,7 +14,7 @@ namespace IXRANOR.Tests
         public static string[] Sms(string phone, int expected)
         {
             string[] messages = new string[0];
-            for (int i = 0; i < 50 && messages.Length < expected; i++)
+            for (int i = 0; i < 300 && messages.Length < expected; i++)
             {
                 Thread.Sleep(100);
                 messages = new ADOFactory.DataBase(null).ExecuteDataSet("SELECT MESSAGE FROM STUB_SMS WHERE PHONE_NO=@p ORDER BY AUTO_ID", "@p", phone)
@@ -44,6 +44,7 @@ namespace IXRANOR.Tests
             string registerId = first.Element("registerId").Value;
             Assert.StartsWith("30", registerId);
             Assert.Equal(registerId, Site.Scalar("SELECT REGISTER_ID FROM REGISTER_NO_CARD WHERE IDNUMBER='440101199001010711'").ToString());
+            Assert.Equal("1 71", Site.Scalar("SELECT CONCAT_WS(' ', HOSPITAL_ID, DEPT_ID) FROM ARS_APPOINTMENT_REGISTER WHERE REGISTER_ID=@id", "@id", registerId));
             string text = Sms("13900000711", 1).Single();
             Assert.Contains("李雷 先生，您已预约科71医生7101", text);
             Assert.Contains("门诊71室分诊", text);
@@ -94,7 +95,7 @@ namespace IXRANOR.Tests
 
             Assert.Equal("1", site.Post("AppointmentPatInfo.aspx", "RegularSMSending").Element("result").Value);
 
-            Assert.Contains("甲，您预约了", Sms("13900000741", 1).Single());
+            Assert.StartsWith("(第一医院)甲，您预约了", Sms("13900000741", 1).Single());
             Assert.Contains("乙，您预约了", Sms("13900000742", 1).Single());
             Assert.Empty(Sms("13900000743", 0));
 

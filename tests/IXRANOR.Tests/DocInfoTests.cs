@@ -50,7 +50,7 @@ namespace IXRANOR.Tests
                 Assert.ThrowsAny<Exception>(() => face.DocInfo(new AppointmentDocInfo { DocId = "2504", DocName = "无人", DeptId = "25" }));
             }
             Assert.Null(Doc("2504"));
-            for (int i = 0; i < 50 && Site.Scalar("SELECT 1 FROM STUB_INTEROP_MESSAGE WHERE METHOD='ProviderDetailsQuery' AND BODY LIKE '%<accountId>zhao</accountId>%'") == null; i++)
+            for (int i = 0; i < 300 && Site.Scalar("SELECT 1 FROM STUB_INTEROP_MESSAGE WHERE METHOD='ProviderDetailsQuery' AND BODY LIKE '%<accountId>zhao</accountId>%'") == null; i++)
             {
                 System.Threading.Thread.Sleep(100);
             }

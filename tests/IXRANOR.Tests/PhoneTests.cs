@@ -40,6 +40,7 @@ namespace IXRANOR.Tests
             Assert.Equal(new[] { "08:00:00", "08:30:00", "09:00:00" }, times.Select(t => t.Element("TIME_DIAN").Value));
             Assert.All(times, t => Assert.Equal("1", t.Element("FALG_CAN_APPOINTMENT").Value));
             Assert.Equal("1", site.Post("DoctorSelect.aspx", "CheckIsCanAppointment", "docSysId", "9101", "currentDate", date).Element("result").Value);
+            Assert.Equal("0", site.Post("DoctorSelect.aspx", "CheckIsCanAppointment", "docSysId", "9101", "currentDate", day.AddDays(1).ToString("yyyy-MM-dd")).Element("result").Value);
 
             Assert.Equal("1", site.Post("MessageService.aspx", "CheckNumMessageSendNew", "telPhone", "13900000911").Element("result").Value);
             Assert.Matches("^校验码：\\d{4}，", BookingTests.Sms("13900000911", 1).Single());
@@ -52,6 +53,7 @@ namespace IXRANOR.Tests
                 "myTimeForArs", "08:30", "myRadioId", Clinic.Point("91", "08:30:00"), "registerDateTime", date, "registerCardId", "", "appointmentTypeId", "1",
                 "sex", "女", "registerName", "韩梅梅");
             Assert.Equal("1", booked.Element("result").Value);
+            Assert.Equal("1 91", Site.Scalar("SELECT CONCAT_WS(' ', HOSPITAL_ID, DEPT_ID) FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID='9101'"));
 
             XElement mine = site.Post("QueryAppointmentRegister.aspx", "QueryAppointmentRegister", "phoneNum", "13900000911", "IdCard", "440101199001010911");
             Assert.Equal("1", mine.Element("result").Value);

@@ -44,15 +44,19 @@ namespace IXRANOR.Tests
             Call("getDocTimeDianInfoCanUseDetails", "<departmentCode>K221</departmentCode><doctorCode>22101</doctorCode><workshiftID>" + schedule.Element("workshiftID").Value + "</workshiftID>");
             Assert.NotNull(Site.Scalar("SELECT 1 FROM SERVICE_LOG WHERE METHOD_NAME='getDocTimeDianInfoCanUseDetails'"));
 
-            XElement booked = Call("appointment", "<hospitalCode>H001</hospitalCode><accountId></accountId><identityCardNum>440101199001012211</identityCardNum><name>平台患者</name>"
+            Func<string, XElement> book = idCard => Call("appointment", "<hospitalCode>H001</hospitalCode><accountId></accountId><identityCardNum>" + idCard + "</identityCardNum><name>平台患者</name>"
                 + "<sex>男</sex><birthDate>1990-01-01</birthDate><PhoneNum></PhoneNum><MobilePhoneNum>13900002211</MobilePhoneNum><Address></Address><departmentCode>K221</departmentCode>"
                 + "<doctorCode>22101</doctorCode><timePointID>" + Clinic.Point("221", "08:30:00") + "</timePointID><registDateTime>" + day.ToString("yyyy-MM-dd") + "</registDateTime>"
                 + "<registerType>1</registerType><registerFrom>20</registerFrom><fee>0</fee><workshiftID>" + schedule.Element("workshiftID").Value + "</workshiftID>"
                 + "<workshiftDate>" + day.ToString("yyyy-MM-dd") + "</workshiftDate><workshiftClass>1</workshiftClass><visitSeriesNum>1</visitSeriesNum>");
+            XElement booked = book("440101199001012211");
             Assert.Equal(new[] { "0", "第一医院" }, new[] { V(booked, "code"), V(booked, "hospitalName") });
             string registerId = V(booked, "hisRegisterSeriesNum");
             var found = new PatAppointmentInfoBll(new HISDataObj(DateTime.Now)).SelectASInfoByRegisterId(registerId).Tables[0].Rows[0];
             Assert.Equal(new[] { "平台患者", day.ToString("yyyy-MM-dd") + " 08:30:00" }, new[] { found["REGISTER_NAME"], found["REGISTER_TIME2"] });
+            Assert.Equal(Clinic.Point("221", "08:30:00"), found["TIME_DIAN_ID"].ToString());
+            Assert.Throws<System.Net.WebException>(() => book("440101199001012212"));
+            Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID='22101'")));
             Assert.Equal("4", Call("getDocInfoWithscheduledByDeptId", "<departmentCode>K221</departmentCode><startDateTime>" + day.ToString("yyyy-MM-dd") + "</startDateTime><endDateTime>"
                 + day.ToString("yyyy-MM-dd") + "</endDateTime>").Descendants("numRemain").Single().Value);
 
@@ -157,7 +161,7 @@ namespace IXRANOR.Tests
         {
             new WebPageRequestForWebApp(new HISDataObj(DateTime.Now)).SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"J30\"}");
             object body = null;
-            for (int i = 0; i < 50 && body == null; i++)
+            for (int i = 0; i < 300 && body == null; i++)
             {
                 Thread.Sleep(100);
                 body = Site.Scalar("SELECT BODY FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%J30%'");

@@ -56,7 +56,7 @@ namespace IXRANOR.Tests
             Assert.Null(Site.Scalar("SELECT 1 FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID='16101'"));
 
             Assert.Equal("1", Post("AddAppointmentNew", booking.Concat(new[] { "CheckNum", code }).ToArray()).Element("result").Value);
-            Assert.Equal("5", Site.Scalar("SELECT APPOINTMENT_SOURCE FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID='16101'").ToString());
+            Assert.Equal("5 1 161", Site.Scalar("SELECT CONCAT_WS(' ', APPOINTMENT_SOURCE, HOSPITAL_ID, DEPT_ID) FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID='16101'"));
             Assert.Equal("请获取验证码", Post("AddAppointmentNew", booking.Concat(new[] { "CheckNum", code }).ToArray()).Element("errMsg").Value);
 
             Assert.Equal("服务器繁忙！", Post("AddAppointment", "AppointorMobile", "13900001611").Element("errMsg").Value);

@@ -222,11 +222,12 @@ namespace ZYARSDAL.ARS
         {
             return ToTimes(ExecuteDataSet("SELECT T.AUTO_ID, TIME_FORMAT(T.TIME_DIAN, '%H:%i:%s') TIME_DIAN, T.DEPT_ID, T.DOC_ID, T.TIME_DESCRIPTION, T.FIRST_OR_NOT, T.ON_OR_OFF"
                 + " FROM OUT_WATCH_SCHEDULE W JOIN OUT_CYCLE C ON C.CYCLE_ID=W.CYCLE_ID"
-                + " JOIN APPOINTMENT_TIME T ON T.ON_OR_OFF='1' AND T.TIME_DIAN>=C.CYCLE_START AND T.TIME_DIAN<C.CYCLE_END AND T.DEPT_ID IN (W.DEPT_ID, '0') AND T.DOC_ID IN (W.USER_SYS_ID, '0')"
+                + " JOIN APPOINTMENT_TIME T ON " + DocInfoDalMssql.SchedulePoints
                 + " WHERE W.USER_SYS_ID=@docId AND W.WORK_DATE=DATE(@date) AND W.WATCH_SCHEDULE=0 AND T.TIME_DIAN=@dian"
                 + " AND NOT EXISTS (SELECT 1 FROM ARS_APPOINTMENT_REGISTER R WHERE R.DOC_ID=W.USER_SYS_ID AND R.TIME_DIAN_ID=T.AUTO_ID AND DATE(R.REGISTER_TIME2)=W.WORK_DATE AND R.INVALID<>1)"
                 + " ORDER BY T.AUTO_ID LIMIT 1",
-                "@docId", userSysId, "@date", regiserDate, "@dian", dian)).FirstOrDefault();
+                "@docId", userSysId, "@date", regiserDate, "@dian", dian,
+                "@onlyDeptTimes", IXRANOR.ConfigARS.GetConfigValueForValue("AppointmentTimeLimit", "OnlyDeptTimesDeptIdList"))).FirstOrDefault();
         }
 
         /// <summary>科室、医生的时间点</summary>

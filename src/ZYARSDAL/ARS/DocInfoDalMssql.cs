@@ -274,7 +274,7 @@ namespace ZYARSDAL.ARS
         {
             return ExecuteDataSet("SELECT IFNULL(SUM(APPOINTMENT_LIMITS), 0) APPOINTMENT_LIMITS,"
                 + " (SELECT COUNT(*) FROM ARS_APPOINTMENT_REGISTER R WHERE R.DOC_ID=@docId AND R.INVALID<>1 AND DATE(R.REGISTER_TIME2)=DATE(@date)) APPOINTMENT_COUNT"
-                + " FROM OUT_WATCH_SCHEDULE WHERE USER_SYS_ID=@docId AND WORK_DATE=DATE(@date) AND WATCH_SCHEDULE=0",
+                + " FROM OUT_WATCH_SCHEDULE WHERE USER_SYS_ID=@docId AND WORK_DATE=DATE(@date) AND WATCH_SCHEDULE=0 HAVING COUNT(*) > 0",
                 "@docId", docSysId, "@date", currentDate);
         }
 
