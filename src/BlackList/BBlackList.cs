@@ -186,6 +186,8 @@ namespace IXRANOR.BlackList
             int autoId = int.Parse(zxag.GetTextValue("AutoId"));
             IXRANOR.ARS.BlackListBll bll = new IXRANOR.ARS.BlackListBll(this.hisDataObj);
             bool flag = bll.DeleteBLackList(autoId);
+            zxas.AddTextParam("result", flag.ToString());
+            zxas.Send(this.response);
             return flag;
         }
 

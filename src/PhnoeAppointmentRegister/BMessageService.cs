@@ -67,6 +67,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
 
     private void ClearCheckNum(AbstractSubPage page)
     {
+      ((Page)page).Session["checkNum"] = null;
     }
 
     /// <summary>

@@ -160,9 +160,9 @@ namespace IXRANOR.SendMsg
             if (phoneNo != null && phoneNo != "")
             {
                 HttpURLConntUtilDAL dal = new HttpURLConntUtilDAL();
-                // Sending is allowed while fewer than 30 have been sent today; a null or empty number
+                // Sending is allowed while the stored count is 30 or fewer; a null or empty number
                 // returns false, so GetConn records it as refused.
-                if (dal.GetSendCountByDay(phoneNo) < 30)
+                if (dal.GetSendCountByDay(phoneNo) <= 30)
                 {
                     return true;
                 }

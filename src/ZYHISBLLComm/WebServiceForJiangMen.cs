@@ -34,6 +34,14 @@ namespace ZYHISBLLComm
             LoadWebservie();
         }
 
+        /// <summary>一行（r）单独成文档：“//cN”只找到这一行的字段</summary>
+        private static XmlDocument RowDocument(XmlNode row)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.AppendChild(doc.ImportNode(row, true));
+            return doc;
+        }
+
         /// <summary>
         /// Reads every value from the "ARSServiceWanDa" config section. `loginParam` is not set
         /// here, so `GetLicense()` sends whatever `HosUserInfo` holds by default.
@@ -170,10 +178,9 @@ namespace ZYHISBLLComm
                 foreach (XmlNode xl_row in xl_rslist)
                 {
                     AppointmentInfo info = new AppointmentInfo();
-                    foreach (XmlNode item in xl_row)
+                    foreach (XmlNode item in RowDocument(xl_row))
                     {
-                        // The paths start with "//", so XPath searches from the document root
-                        // rather than from `item`.
+                        // `item` is the row alone in its own document, so the "//" paths find this row's fields.
                         info.appointmentId = item.SelectSingleNode("//c1").InnerText;
                         info.hosId = item.SelectSingleNode("//c2").InnerText;
                         info.cycleId = item.SelectSingleNode("//c3").InnerText;
@@ -295,7 +302,7 @@ namespace ZYHISBLLComm
                foreach (XmlNode xl_row in xl_rslist)
                 {
                     DocInfoAndSchedulingInfo info = new DocInfoAndSchedulingInfo();
-                    foreach (XmlNode item in xl_row)
+                    foreach (XmlNode item in RowDocument(xl_row))
                     {
                         // `c1` to `c19` map by position to doctor fields. `c18` and `c19` are the
                         // total and registered counts, kept as text.
@@ -358,7 +365,7 @@ namespace ZYHISBLLComm
                 foreach (XmlNode xl_row in xl_rslist)
                 {
                     AppointmentInfo info = new AppointmentInfo();
-                    foreach (XmlNode item in xl_row)
+                    foreach (XmlNode item in RowDocument(xl_row))
                     {
                         // The column layout differs from the query operations: department fields
                         // start at `c5`, and `appointmentType` is `c9`.
@@ -439,7 +446,7 @@ namespace ZYHISBLLComm
                 foreach (XmlNode xl_row in xl_rslist)
                 {
                     AppointmentInfo info = new AppointmentInfo();
-                    foreach (XmlNode item in xl_row)
+                    foreach (XmlNode item in RowDocument(xl_row))
                     {
                         // Reuses the `doBespOrder` column layout.
                         info.appointmentId = item.SelectSingleNode("//c1").InnerText;
@@ -504,7 +511,7 @@ namespace ZYHISBLLComm
                 foreach (XmlNode xl_row in xl_rslist)
                 {
                     AppointmentInfo info = new AppointmentInfo();
-                    foreach (XmlNode item in xl_row)
+                    foreach (XmlNode item in RowDocument(xl_row))
                     {
                         // In this reply `c1` is the hospital id and `c2` the booking id, the
                         // reverse of the other queries.
@@ -583,7 +590,7 @@ namespace ZYHISBLLComm
                 foreach (XmlNode xl_row in xl_rslist)
                 {
                     AppointmentInfo info = new AppointmentInfo();
-                    foreach (XmlNode item in xl_row)
+                    foreach (XmlNode item in RowDocument(xl_row))
                     {
                         info.appointmentId = item.SelectSingleNode("//c1").InnerText;
                         info.hosId = item.SelectSingleNode("//c2").InnerText;
@@ -666,7 +673,7 @@ namespace ZYHISBLLComm
                 foreach (XmlNode xl_row in xl_rslist)
                 {
                     AppointmentInfo info = new AppointmentInfo();
-                    foreach (XmlNode item in xl_row)
+                    foreach (XmlNode item in RowDocument(xl_row))
                     {
                         // Same 29-column layout as `GetAppointmentInfo`, except that `c1` is the
                         // booking id and `c2` the hospital id here.

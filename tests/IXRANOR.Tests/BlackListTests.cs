@@ -34,8 +34,9 @@ namespace IXRANOR.Tests
             Assert.Equal(new[] { "丙", "是" }, invalid.Skip(5).Take(2));
             Assert.Empty(Rows("flag", "1", "LimitItem", "J14-139", "Invalid", "0"));
 
-            site.PostText("BlackList.aspx", "DeleteBlackList", "AutoId", row[0]);
+            Assert.Equal("True", site.Post("BlackList.aspx", "DeleteBlackList", "AutoId", row[0]).Element("result").Value);
             Assert.DoesNotContain(Rows("flag", "0"), r => r[0] == row[0]);
+            Assert.Equal("False", site.Post("BlackList.aspx", "DeleteBlackList", "AutoId", row[0]).Element("result").Value);
         }
 
         [Fact]

@@ -98,8 +98,11 @@ namespace IXRANOR.Tests
             AppointmentInfo order = booked.infoList.Single();
             Assert.Equal(new[] { "1", "钟医生", "D1" }, new[] { booked.isSuccess, order.docName, order.deptId });
             Assert.Equal("0", client.AppointmentNotOwer(login.license, "H001", "PB1", "别人", "1", "", "1", "K9", "1", "440101199001012301", "", "", "").isSuccess);
-            Site.Sql("UPDATE STUB_PLATFORM_SCHEDULE SET TOTAL=2 WHERE PBID='PB1'");
-            Assert.Equal("别人", client.AppointmentNotOwer(login.license, "H001", "PB1", "别人", "1", "", "1", "K9", "1", "440101199001012301", "", "", "").infoList.Single().appointerName);
+            Site.Sql("UPDATE STUB_PLATFORM_SCHEDULE SET TOTAL=3 WHERE PBID='PB1'");
+            AppointmentInfo[] others = { client.AppointmentNotOwer(login.license, "H001", "PB1", "别人", "1", "", "1", "K9", "1", "440101199001012301", "", "", "").infoList.Single(),
+                client.AppointmentNotOwer(login.license, "H001", "PB1", "别人", "1", "", "1", "K10", "1", "440101199001012302", "", "", "").infoList.Single() };
+            Assert.Equal(others.Select(o => o.appointmentId + " " + o.cardId), client.GetAppointmentInfoNotOwer(login.license, "H001", "H001", "别人", "", "", "", "", "").infoList
+                .Select(i => i.appointmentId + " " + i.cardId));
 
             Assert.Equal(order.appointmentId, client.GetAppointmentInfo(login.license, "H001", order.appointmentId, "").infoList.Single().appointmentId);
             string today = DateTime.Today.ToString("yyyy-MM-dd");
@@ -113,15 +116,15 @@ namespace IXRANOR.Tests
     public class SmsGatewayTests
     {
         [Fact]
-        public void TheGatewaySendsUpToThirtyMessagesADayToANumberAndRecordsTheRefusal()
+        public void TheGatewaySendsUpToThirtyOneMessagesADayToANumberAndRecordsTheRefusal()
         {
             string url = Site.Url + "stubs/Sms.ashx";
-            for (int i = 1; i <= 30; i++)
+            for (int i = 1; i <= 31; i++)
             {
                 Assert.Equal(MsgResultEnum.Success, HttpURLConntUtil.GetConn(url, "phoneNo=13900002801&message=" + i, new PhoneMsgSend { TelPhone = "13900002801" }));
             }
-            Assert.Equal(MsgResultEnum.Failure, HttpURLConntUtil.GetConn(url, "phoneNo=13900002801&message=31", new PhoneMsgSend { TelPhone = "13900002801" }));
-            Assert.Equal(30, BookingTests.Sms("13900002801", 30).Length);
+            Assert.Equal(MsgResultEnum.Failure, HttpURLConntUtil.GetConn(url, "phoneNo=13900002801&message=32", new PhoneMsgSend { TelPhone = "13900002801" }));
+            Assert.Equal(31, BookingTests.Sms("13900002801", 31).Length);
             Assert.Equal(3, Convert.ToInt32(Site.Scalar("SELECT CURRENT_STATE FROM PHONE_MSG_SEND WHERE TEL_PHONE='13900002801' ORDER BY AUTO_ID DESC LIMIT 1")));
 
             Assert.False(HttpURLConntUtil.GetSendCountByMinute("13900002801"));

@@ -45,12 +45,17 @@ namespace IXRANOR.Tests
             Assert.Contains("name='RadioDate' type='radio' value='" + date + "' checked='checked'", Post("GetAppointmentDate", "docSysId", "16101").Element("result").Value);
             Assert.Contains("value='16101'", Post("GetDocInfosInSameDeptByDeptId", "deptId", "161").Element("result").Value);
 
-            Assert.Equal("1", site.Post("MessageService.aspx", "CheckNumMessageSendNew", "telPhone", "13900001611").Element("result").Value);
-            string code = Regex.Match(BookingTests.Sms("13900001611", 1).Single(), "\\d{4}").Value;
             string[] booking = { "docId", "16101", "AppointorMobile", "13900001611", "cardId", "", "IdCard", "440101199001011611", "myTimeForArs", "08:30",
                 "myRadioId", Clinic.Point("161", "08:30:00"), "registerDateTime", date, "appointmentTypeId", "1", "Address", "", "HomePhone", "", "dateInterval", "1",
                 "sex", "男", "registerName", "网友" };
+            Assert.Equal("1", site.Post("MessageService.aspx", "CheckNumMessageSendNew", "telPhone", "13900001611").Element("result").Value);
+            string cleared = Regex.Match(BookingTests.Sms("13900001611", 1).Single(), "\\d{4}").Value;
+            site.PostText("MessageService.aspx", "ClearCheckNum");
+            Assert.Equal("请获取验证码", Post("AddAppointmentNew", booking.Concat(new[] { "CheckNum", cleared }).ToArray()).Element("errMsg").Value);
 
+            Assert.Equal("1", site.Post("MessageService.aspx", "CheckNumMessageSendNew", "telPhone", "13900001612").Element("result").Value);
+            string code = Regex.Match(BookingTests.Sms("13900001612", 1).Single(), "\\d{4}").Value;
+            booking[3] = "13900001612";
             XElement wrong = Post("AddAppointmentNew", booking.Concat(new[] { "CheckNum", code == "0000" ? "1111" : "0000" }).ToArray());
             Assert.Equal(new[] { "0", "输入验证码有误" }, new[] { wrong.Element("result").Value, wrong.Element("errMsg").Value });
             Assert.Null(Site.Scalar("SELECT 1 FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID='16101'"));
