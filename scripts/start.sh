@@ -7,6 +7,8 @@ mkdir -p "$data/nginx-tmp"
 export MONO_IOMAP=all
 
 dotnet build "$root/src/IXRANOR.csproj" -c Release -nologo -v q
+# the stand-in for Iphlpapi.dll's SendARP, mapped in IXRANOR.dll.config
+cc -shared -fPIC -O2 -o "$root/web/bin/libiphlpapi.so" "$root/stubs/iphlpapi.c"
 
 # MariaDB on 127.0.0.1:3307, data under .data/mysql
 sql() { mariadb --no-defaults -uroot --socket="$data/mysqld.sock" "$@"; }
@@ -27,7 +29,7 @@ fi
 
 ln -sfn "$root/stubs" "$root/web/stubs"
 # the site and the stubs on Mono's FastCGI server, behind nginx on 127.0.0.1:8080
-fastcgi-mono-server4 /applications=/:"$root/web" /socket=tcp:127.0.0.1:9000 /logfile="$data/fastcgi.log" </dev/null >"$data/fastcgi.out" 2>&1 &
+LD_LIBRARY_PATH="$root/web/bin" fastcgi-mono-server4 /applications=/:"$root/web" /socket=tcp:127.0.0.1:9000 /logfile="$data/fastcgi.log" </dev/null >"$data/fastcgi.out" 2>&1 &
 echo $! >"$data/fastcgi.pid"
 sed "s|@ROOT@|$root|g" "$root/scripts/nginx.conf" >"$data/nginx.conf"
 nginx -c "$data/nginx.conf" -p "$data"

@@ -48,6 +48,7 @@ namespace IXRANOR.Tests
             string text = Sms("13900000711", 1).Single();
             Assert.Contains("李雷 先生，您已预约科71医生7101", text);
             Assert.Contains("门诊71室分诊", text);
+            Assert.Equal(text, Site.Scalar("SELECT SMS_MESSAGE FROM SMS_MESSAGE_SEND WHERE TEL_PHONE='13900000711'"));
 
             Assert.Equal("2", BookWithoutCard("71", "7101", day, "08:30", "李雷", "440101199001010711", "13900000711").Element("result").Value);
             Assert.Equal("1", BookWithoutCard("71", "7101", day, "08:30", "韩梅梅", "440101199001010712", "13900000712").Element("result").Value);

@@ -117,6 +117,7 @@ namespace IXRANOR.Tests
         {
             site.PostText("MessageService.aspx", "MessageSendNew", "telPhone", "13900002101", "message", "您的检查报告已出。", "appointmentSource", "1");
             Assert.Equal("您的检查报告已出。", BookingTests.Sms("13900002101", 1).Single());
+            Assert.Equal("20", Site.Scalar("SELECT SOURCE FROM SMS_MESSAGE_SEND WHERE TEL_PHONE='13900002101'").ToString());
             site.PostText("MessageService.aspx", "MessageSendNew", "telPhone", "13900002102", "message", "", "appointmentSource", "1");
             site.PostText("MessageService.aspx", "MessageSend", "telPhone", "13900002102", "message", "x", "appointmentSource", "1");
             Assert.Empty(BookingTests.Sms("13900002102", 0));
@@ -124,6 +125,15 @@ namespace IXRANOR.Tests
             XElement old = site.Post("MessageService.aspx", "CheckNumMessageSend", "telPhone", "13900002103");
             Assert.Equal(new[] { "-1", "服务器繁忙！" }, new[] { old.Element("result").Value, old.Element("message").Value });
             Assert.Equal("", site.PostText("MessageService.aspx", "ClearCheckNum"));
+        }
+
+        [Fact]
+        public void MessageSendWritesTheAuditRowOfATextMessage()
+        {
+            site.PostText("MessageService.aspx", "MessageSend", "telPhone", "13900002104", "message", "复诊提醒", "appointmentSource", "1");
+            string row = (string)Site.Scalar("SELECT CONCAT_WS('|', TEL_PHONE, SMS_MESSAGE, SOURCE, IP, MEMO, SYS_MEMO) FROM SMS_MESSAGE_SEND WHERE TEL_PHONE='13900002104'");
+            Assert.StartsWith("13900002104|复诊提醒|20|127.0.0.1|MessageSend|{HttpMethod:POST}", row);
+            Assert.EndsWith("{userip:127.0.0.1}{mac_dest:00-00-00-00-00-00}", row);
         }
     }
 }
