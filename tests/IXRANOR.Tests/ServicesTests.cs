@@ -55,6 +55,7 @@ namespace IXRANOR.Tests
             var found = new PatAppointmentInfoBll(new HISDataObj(DateTime.Now)).SelectASInfoByRegisterId(registerId).Tables[0].Rows[0];
             Assert.Equal(new[] { "平台患者", day.ToString("yyyy-MM-dd") + " 08:30:00" }, new[] { found["REGISTER_NAME"], found["REGISTER_TIME2"] });
             Assert.Equal(Clinic.Point("221", "08:30:00"), found["TIME_DIAN_ID"].ToString());
+            Assert.Equal("1", Site.Scalar("SELECT HOSPITAL_ID FROM ARS_APPOINTMENT_REGISTER WHERE REGISTER_ID=@id", "@id", registerId));
             Assert.Throws<System.Net.WebException>(() => book("440101199001012212"));
             Assert.Equal(1, Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID='22101'")));
             Assert.Equal("4", Call("getDocInfoWithscheduledByDeptId", "<departmentCode>K221</departmentCode><startDateTime>" + day.ToString("yyyy-MM-dd") + "</startDateTime><endDateTime>"

@@ -38,7 +38,7 @@ namespace ZYARSDAL.ARS
         {
             return ExecuteNonQuery("INSERT INTO ARS_APPOINTMENT_REGISTER(REGISTER_ID, HOSPITAL_ID, DEPT_ID, DOC_ID, OUT_PAT_ID, CARD_ID, IDNUMBER, TIME_DIAN_ID, TIME_DIAN, REGISTER_TIME,"
                 + " REGISTER_TIME2, APPOINT_TIME, APPOINT_TIME_END, APPOINT_TYPE_ID, APPOINTMENT_SOURCE, APPOINTER_PHONE, RELATION_SHIP, MZ_OR_ZY, APPOINTMENT_OPERATOR, APPOINTMENT_REASON, INVALID, ORDER_NO)"
-                + " SELECT @registerId, @hospitalId, IFNULL(NULLIF(@deptId, ''), (SELECT DEPT_ID FROM APPOINTMENT_DOC_INFO WHERE DOC_ID=@docId)), @docId, @outPatId, @cardId, @idNumber, @timeDianId, @timeDian, @registerTime, @registerTime2, @appointTime, @appointTimeEnd,"
+                + " SELECT @registerId, IFNULL(NULLIF(@hospitalId, ''), (SELECT HOSPITAL_ID FROM SYSTEM_USER WHERE USER_SYS_ID=@docId)), IFNULL(NULLIF(@deptId, ''), (SELECT DEPT_ID FROM APPOINTMENT_DOC_INFO WHERE DOC_ID=@docId)), @docId, @outPatId, @cardId, @idNumber, @timeDianId, @timeDian, @registerTime, @registerTime2, @appointTime, @appointTimeEnd,"
                 + " @appointTypeId, @source, @appointerPhone, @relationShip, @mzOrZy, @operator, @reason, 0, COUNT(*) + 1"
                 + " FROM ARS_APPOINTMENT_REGISTER WHERE DOC_ID=@docId AND DATE(REGISTER_TIME2)=DATE(@registerTime2)",
                 "@registerId", model.RegisterId, "@hospitalId", HisDataObj == null ? null : HisDataObj.HospitalId, "@deptId", model.DeptId, "@docId", model.DocId,
