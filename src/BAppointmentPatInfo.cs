@@ -1129,7 +1129,7 @@ namespace IXRANOR
 
             string IsOpenHlhtNew = ConfigARS.GetConfigValueForValue("ARSHuLianHuTongServersConfig_NEW", "IsOpen");
             string hlhtWebServersUrlNew = ConfigARS.GetConfigValueForValue("ARSHuLianHuTongServersConfig_NEW", "HlHtWebServersUrl_NEW");
-            if (IsOpenHlht == "1" && ds != null && ds.Rows.Count > 0)
+            if (IsOpenHlhtNew == "1" && ds != null && ds.Rows.Count > 0)
             {
                 PatientInfoQueryParam queryParam = new PatientInfoQueryParam()
                 {
@@ -1144,7 +1144,6 @@ namespace IXRANOR
                 };
                 PatientInfoQueryService queryService = new PatientInfoQueryService();
                 Console.WriteLine(queryService.Request(queryParam));
-                Console.ReadLine();
             }
             ajsend.AddCollectParam("dt", ds);
             ajsend.Send(response);
@@ -1663,7 +1662,8 @@ namespace IXRANOR
             DataTable dt = null;
             if (ds.Tables[0].Rows.Count > 0 && ds != null)
             {
-                dt = ds.Tables[0].Select("INVALID <> 1 ", " REGISTER_TIME2 ASC").CopyToDataTable();//加的作废读取数量不是返回最新的情况 这里提前在存储过程里面进行帅选
+                DataRow[] drValid = ds.Tables[0].Select("INVALID <> 1 ", " REGISTER_TIME2 ASC");
+                dt = drValid.Length == 0 ? null : drValid.CopyToDataTable();//加的作废读取数量不是返回最新的情况 这里提前在存储过程里面进行帅选
             }
             string jsonHtml = "<table>";
             if (dt != null && dt.Rows.Count > 0)
@@ -1673,7 +1673,7 @@ namespace IXRANOR
                 jsonHtml += "<tr><td style='width:100px;height=30px;line-height=30px;text-align:center;'>时间/日期</td>";
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    if (date.IndexOf(Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortDateString()) < 0)
+                    if ((date + ",").IndexOf("," + Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortDateString() + ",") < 0)
                     {
                         date += "," + Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortDateString();
                         jsonHtml += "<td style='width:100px;height=30px;line-height=30px;text-align:center;'>" + Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortDateString() + "</td>";
@@ -1683,7 +1683,7 @@ namespace IXRANOR
                 string[] listdate = date.Split(',');
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    if (time.IndexOf(Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortTimeString()) < 0)
+                    if ((time + ",").IndexOf("," + Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortTimeString() + ",") < 0)
                     {
                         time += "," + Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortTimeString();
                         //第一列就是时间去重复
@@ -1695,12 +1695,13 @@ namespace IXRANOR
                             //同时间段的
                             if (Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortTimeString() == (Convert.ToDateTime(var["REGISTER_TIME2"]).ToShortTimeString()))
                             {
-                                for (int dtc = listdate_count; dtc <= listdate.Length; dtc++)
+                                for (int dtc = listdate_count; dtc < listdate.Length; dtc++)
                                 {
-                                    if (Convert.ToDateTime(dt.Rows[i]["REGISTER_TIME2"]).ToShortDateString() == listdate[dtc])
+                                    if (Convert.ToDateTime(var["REGISTER_TIME2"]).ToShortDateString() == listdate[dtc])
                                     {
                                         jsonHtml += "<td style='width:100px;height=30px;line-height=30px;text-align:center;' id='" + HttpUtility.HtmlEncode(var["REGISTER_ID"].ToString()) + "' onclick='opendiv(this)'>" + HttpUtility.HtmlEncode(var["REGISTER_NAME"].ToString()) + "</td>";//先判断日期
                                         containt_date = dtc;
+                                        listdate_count = dtc + 1;
                                         break;//相同日期替换
                                     }
                                     else

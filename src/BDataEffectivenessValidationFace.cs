@@ -185,7 +185,7 @@ namespace IXRANOR
                             //检查预约成功并爽约数量
                             foreach (DataRow dr in dtRegisted.Rows)
                             {
-                                if (Convert.ToDateTime(dr["REGISTER_DATE_START"]) >= info.AppointTime.AddDays(-int.Parse(DaysSpanStrArray[3])) && Convert.ToDateTime(dr["REGISTER_DATE_END"]) <= DateTime.Now && SUCCESSREGISTERID.IndexOf(dr["REGISTER_ID"].ToString()) < 0)
+                                if (Convert.ToDateTime(dr["REGISTER_DATE_START"]) >= info.AppointTime.AddDays(-int.Parse(DaysSpanStrArray[3])) && Convert.ToDateTime(dr["REGISTER_DATE_END"]) <= DateTime.Now && ("," + SUCCESSREGISTERID + ",").IndexOf("," + dr["REGISTER_ID"].ToString() + ",") < 0)
                                 {
                                     OverdueChoiceCount = OverdueChoiceCount + 1;
                                     REGISTERID = REGISTERID + dr["REGISTER_ID"].ToString() + ",";
@@ -272,7 +272,7 @@ namespace IXRANOR
                         {
                             int resultForRegisteredDept = dtRegisted.Select().Where(p =>
                                 p.Field<DateTime>("REGISTER_DATE_START") <= info.RegisterTime2
-                                && p.Field<DateTime>("REGISTER_DATE_END") >= info.RegisterTime2).CopyToDataTable().Rows.Count;
+                                && p.Field<DateTime>("REGISTER_DATE_END") >= info.RegisterTime2).Select(p => p.Field<string>("DEPT_ID")).Distinct().Count();
                             if (resultForRegisteredDept >= int.Parse(configStrArray[1]))
                             {
                                 errMsg = DaysSpanStrArray[0] + "门诊日，最多只能预约不同的" + configStrArray[1] + "个科室";

@@ -106,9 +106,8 @@ namespace IXRANOR
             // as the result.
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
-                // Column values are joined into the markup as they are, so a quote or angle
-                // bracket in a name changes the option markup the page receives.
-                sr.Append("<option value = '" + dr["APPOINTMENT_TYPE_ID"].ToString() + "'>" + dr["APPOINTMENT_TYPE_NAME"].ToString() + "</option>");
+                // Column values are HTML-encoded, so a quote or angle bracket in a name stays text.
+                sr.Append("<option value = '" + System.Web.HttpUtility.HtmlEncode(dr["APPOINTMENT_TYPE_ID"].ToString()) + "'>" + System.Web.HttpUtility.HtmlEncode(dr["APPOINTMENT_TYPE_NAME"].ToString()) + "</option>");
             }
             xs.AddTextParam("result", sr.ToString());
             xs.Send(this.response);

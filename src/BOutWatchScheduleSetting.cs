@@ -279,15 +279,14 @@ namespace IXRANOR
             bool b = false;
             ZYXmlAjaxGet ajaxGet = new ZYXmlAjaxGet(request.InputStream);
             ZYXmlAjaxSend ajaxSend = new ZYXmlAjaxSend();
-            // DocList is a comma list of "key_value" pairs. An entry without '_' makes the
-            // Split(...)[1] below throw.
-            string[] arr = ajaxGet.GetTextValue("DocList").Split(',');
+            // DocList is a comma list of "key_value" pairs; empty entries are dropped. An entry
+            // without '_' makes the Split(...)[1] below throw.
+            string[] arr = ajaxGet.GetTextValue("DocList").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             DateTime beginDate = Convert.ToDateTime(ajaxGet.GetTextValue("BeginDate"));
             DateTime endDate = Convert.ToDateTime(ajaxGet.GetTextValue("EndDate"));
             string isZero = ajaxGet.GetTextValue("IsZero");
             XmlNodeList nList = ajaxGet.GetListValueByName("WatchList");
-            // Split always returns at least one element, so this branch is not reached for an
-            // empty DocList. An empty string gives one empty entry.
+            // An empty DocList gives no entries and the answer 0.
             if (arr == null || arr.Length == 0)
             {
                 ajaxSend.AddTextParam("result", "0");
@@ -299,9 +298,8 @@ namespace IXRANOR
                 Dictionary<string, string> modifyDoc = new Dictionary<string, string>();
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    // Dictionary.Add throws on a repeated key, so the same doctor listed twice
-                    // fails the whole save.
-                    modifyDoc.Add(arr[i].Split('_')[0], arr[i].Split('_')[1]);
+                    // A doctor listed twice keeps the last entry.
+                    modifyDoc[arr[i].Split('_')[0]] = arr[i].Split('_')[1];
                 }
                 List<OutWatchSchedule> list = new List<OutWatchSchedule>();
                 // IsZero "1" passes a null list, which is a different request from an empty list.
@@ -391,7 +389,7 @@ namespace IXRANOR
             bool b = false;
             ZYXmlAjaxGet ajaxGet = new ZYXmlAjaxGet(request.InputStream);
             ZYXmlAjaxSend ajaxSend = new ZYXmlAjaxSend();
-            string[] arr = ajaxGet.GetTextValue("DocList").Split(',');
+            string[] arr = ajaxGet.GetTextValue("DocList").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             DateTime beginDate = Convert.ToDateTime(ajaxGet.GetTextValue("BeginDate"));
             DateTime endDate = Convert.ToDateTime(ajaxGet.GetTextValue("EndDate"));
             string isZero = ajaxGet.GetTextValue("IsZero");
@@ -407,7 +405,7 @@ namespace IXRANOR
                 Dictionary<string, string> modifyDoc = new Dictionary<string, string>();
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    modifyDoc.Add(arr[i].Split('_')[0], arr[i].Split('_')[1]);
+                    modifyDoc[arr[i].Split('_')[0]] = arr[i].Split('_')[1];
                 }
                 List<OutWatchScheduleNew> list = new List<OutWatchScheduleNew>();
                 if (isZero == "1")

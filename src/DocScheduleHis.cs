@@ -133,7 +133,7 @@ namespace IXRANOR
                             {
                                 foreach (DataRow dr in drCanNotSendAppointment)
                                 {
-                                    canNotSendAppointmentString += "<span>" + dr["OUT_PAT_NAME"].ToString() + "</span><br/>";
+                                    canNotSendAppointmentString += "<span>" + System.Web.HttpUtility.HtmlEncode(dr["OUT_PAT_NAME"].ToString()) + "</span><br/>";
                                 }
                                 canNotSendAppointmentString = canNotSendAppointmentString.Substring(0, canNotSendAppointmentString.Length - 5);
                             }
@@ -224,7 +224,7 @@ namespace IXRANOR
                                     }
                                 }
 
-                                if (drDocScheduleArr[0]["WATCH_SCHEDULE"].ToString() == "0")//如果是停诊
+                                if (drDocScheduleArr[0]["WATCH_SCHEDULE"].ToString() == "0")//如果是出诊
                                 {
                                     #region 取消挂号上限的影响
                                     bool isShow = true;
@@ -279,6 +279,10 @@ namespace IXRANOR
                                     {
                                         sb.Append("<td>已过期</td>");
                                     }
+                                }
+                                else
+                                {
+                                    sb.Append("<td>停诊</td>");
                                 }
                             }
                             else

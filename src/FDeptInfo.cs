@@ -56,8 +56,8 @@ namespace IXRANOR
                             string operatorId = "";//记录操作医生ID
                             string operatorPass = hisDataObj.UserSysId;//操作医生系统ID
                             string operatorIp = ""; //记录操作医生IP
-                            string deptId = hisDataObj.DeptId;//科室ID
-                            string deptName = "";//科室名称、
+                            string deptId = model.DeptId;//科室ID
+                            string deptName = model.DeptName;//科室名称、
                             string deptSummary = "";//科室简介
                             string deptIntroduction = "";//科室介绍
                             Common.WebServiceCall.WebServiceForHLHT wsForHLHT = new Common.WebServiceCall.WebServiceForHLHT(hisDataObj);

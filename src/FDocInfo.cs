@@ -63,10 +63,10 @@ namespace IXRANOR
             AppointmentDocScheduling scheduling = new AppointmentDocScheduling();
             AppointmentDocStatus status = new AppointmentDocStatus();
 
-            // The result is unused, and the code fields are then set to empty strings.
+            // The input code is taken from the name's pinyin initials; no full code is computed.
             string[] CodeName = PYUtil.GetCodeByString(model.DocName);
             model.FullCode = "";
-            model.InputCode = "";
+            model.InputCode = CodeName[0];
             model.Invalid = 0;
             scheduling.DocId = model.DocId;
             scheduling.WorkTime = "";
@@ -83,6 +83,11 @@ namespace IXRANOR
             if (aaa > 0)
             {
                 result = appointmentDocInfo.UpdateDocInfo2(model);
+                if (!result)
+                {
+                    transfer.RollbackTran();
+                    return false;
+                }
             }
             else
             {
@@ -172,8 +177,10 @@ namespace IXRANOR
 
             AppointmentDocScheduling scheduling = new AppointmentDocScheduling();
             AppointmentDocStatus docstatus = new AppointmentDocStatus();
-            AppointmentDocSchedulingBll appointmentDocScheduling = new AppointmentDocSchedulingBll(this.hisDataObj);
-            AppointmentDocStatusBll appointmentDocStatus = new AppointmentDocStatusBll(this.hisDataObj);
+            //启用事务处理多表问题
+            ZYUtilTools.ITransfer transfer = new ZYUtilTools.Transfer();
+            AppointmentDocSchedulingBll appointmentDocScheduling = new AppointmentDocSchedulingBll(transfer, this.hisDataObj);
+            AppointmentDocStatusBll appointmentDocStatus = new AppointmentDocStatusBll(transfer, this.hisDataObj);
             #endregion
 
             #region 为实体属性赋值
@@ -192,8 +199,6 @@ namespace IXRANOR
             #region 其他
 
             bool result = true;
-            //启用事务处理多表问题
-            ZYUtilTools.ITransfer transfer = new ZYUtilTools.Transfer();
 
             try
             {
@@ -204,7 +209,11 @@ namespace IXRANOR
                     return false;
                 }
                 // 跟新医生状态
-                appointmentDocStatus.UpdateDocStatus(docstatus);
+                if (!appointmentDocStatus.UpdateDocStatus(docstatus))
+                {
+                    transfer.RollbackTran();
+                    return false;
+                }
 
 
             }
@@ -262,11 +271,11 @@ namespace IXRANOR
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
 
-                // Any exception becomes false and is not logged, so the caller cannot tell why the
-                // save failed.
+                // Any exception is logged and becomes false.
+                ZYARSDAL.ErrorLog.AddErrorLog("10", ex, this.GetType().FullName);
                 return false;
             }
 

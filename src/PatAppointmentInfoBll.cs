@@ -375,16 +375,16 @@ namespace IXRANOR
             StringBuilder xml = new StringBuilder();
             // Each row becomes its own <root> element with no enclosing element. Two or more rows
             // therefore give several top-level elements, and no rows gives an empty string. Values
-            // are appended without escaping.
+            // are escaped as XML text.
             foreach (DataRow row in ds.Tables[0].Rows)
             {
                 xml.Append("  <root>");
-                xml.Append("<idNumber desc='身份证号' type='text'>").Append(row["IDNUMBER"].ToString()).Append("</idNumber>");
-                xml.Append("<name desc='姓名' type='text'>").Append(row["REGISTER_NAME"].ToString()).Append("</name>");
-                xml.Append("<sex desc='性别' type='text'>").Append(row["SEX"].ToString()).Append("</sex>");
-                xml.Append("<birthday desc='生日' type='text'>").Append(row["BIRTHDAY"].ToString()).Append("</birthday>");
-                xml.Append("<homeAddress desc='家庭地址' type='text'>").Append(row["HOME_ADDRESS"].ToString()).Append("</homeAddress>");
-                xml.Append("<mobile desc='手机号码' type='text'>").Append(row["MOBILE"].ToString()).Append("</mobile>");
+                xml.Append("<idNumber desc='身份证号' type='text'>").Append(System.Security.SecurityElement.Escape(row["IDNUMBER"].ToString())).Append("</idNumber>");
+                xml.Append("<name desc='姓名' type='text'>").Append(System.Security.SecurityElement.Escape(row["REGISTER_NAME"].ToString())).Append("</name>");
+                xml.Append("<sex desc='性别' type='text'>").Append(System.Security.SecurityElement.Escape(row["SEX"].ToString())).Append("</sex>");
+                xml.Append("<birthday desc='生日' type='text'>").Append(System.Security.SecurityElement.Escape(row["BIRTHDAY"].ToString())).Append("</birthday>");
+                xml.Append("<homeAddress desc='家庭地址' type='text'>").Append(System.Security.SecurityElement.Escape(row["HOME_ADDRESS"].ToString())).Append("</homeAddress>");
+                xml.Append("<mobile desc='手机号码' type='text'>").Append(System.Security.SecurityElement.Escape(row["MOBILE"].ToString())).Append("</mobile>");
                 xml.Append("</root>");
             }
             return xml.ToString();
@@ -776,12 +776,12 @@ namespace IXRANOR
                 // Quotes are doubled so the slot id is treated as a literal in the DataTable
                 // filter. A null id matches an empty AUTO_ID.
                 DataRow[] drDoc = dsNew.Tables[0].Select(" AUTO_ID='" + (myRadioId ?? "").Replace("'", "''") + "'");
-                if (timeDian != "")
+                if (timeDian != "" || drDoc.Length == 0)
                 {
-                    // If the slot id has no matching row, drDoc is empty and indexing it throws.
+                    // A slot id with no matching row is a wrong time point.
                     // The slot's time is stored with seconds, so an input of "08:30" is compared
                     // as "08:30:00".
-                    if (drDoc[0]["TIME_DIAN"].ToString() != (timeDian + ":00"))
+                    if (drDoc.Length == 0 || drDoc[0]["TIME_DIAN"].ToString() != (timeDian + ":00"))
                     {
                         flgtrue = false;
                         throw new Exception("您预约的时间点有误，请重新选择预约时间！");

@@ -77,9 +77,14 @@ namespace IXRANOR.ARS
             else
             {
                 model.StopTime = Convert.ToDateTime(mydayS + " 08:00:00");
-                // The morning row is inserted first, and its result is ignored. The reply shows
-                // only the afternoon insert, so a partial failure can report success.
-                docBll.InsertDocStopInfo(model);
+                // The morning row is inserted first; if it fails, the reply is 0 and the afternoon
+                // is not stopped.
+                if (!docBll.InsertDocStopInfo(model))
+                {
+                    ajaxSend.AddTextParam("result", "0");
+                    ajaxSend.Send(response);
+                    return;
+                }
                 model.StopTime = Convert.ToDateTime(mydayS + " 14:00:00");
             }
             bool flag = docBll.InsertDocStopInfo(model);

@@ -469,9 +469,6 @@ namespace IXRANOR.ARS
                     organizationInfoQueryParam.Url = @interUrl;
                     OrganizationInfoQueryService organizationInfoQueryService = new OrganizationInfoQueryService();
                     System.Console.WriteLine(organizationInfoQueryService.Request(organizationInfoQueryParam));
-                    // Console.ReadLine blocks until console input arrives, so with the switch on,
-                    // the request stalls at this point.
-                    Console.ReadLine();
                 }
 
                 if (IsConsortiumHospital == "1")
@@ -492,7 +489,6 @@ namespace IXRANOR.ARS
                     param.Url = @interUrl;
                     ProviderInfoQueryService service = new ProviderInfoQueryService();//医务人员查询
                     Console.WriteLine(service.Request(param));
-                    Console.ReadLine();
                 }
             }
             catch (Exception ex)

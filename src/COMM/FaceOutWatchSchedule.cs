@@ -64,7 +64,7 @@ namespace IXRANOR.COMM
         /// <returns></returns>
         public bool SaveWatchSchedule(Dictionary<string, string> userDic, DateTime beginDate, DateTime endDate, List<ZYHISModel.OUT.OutWatchSchedule> modelList)
         {
-            bool flag = false;
+            bool flag = true;
             transfer = new Transfer();
             OutWatchScheduleBL bll = new OutWatchScheduleBL(this.transfer, this.hisDataObj);
            

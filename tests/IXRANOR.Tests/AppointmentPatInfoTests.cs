@@ -62,6 +62,27 @@ namespace IXRANOR.Tests
         }
 
         [Fact]
+        public void TheBookingGridPutsEachPatientUnderTheirOwnDateAndTime()
+        {
+            DateTime first = DateTime.Today.AddDays(5);
+            DateTime second = first.AddDays(1);
+            Clinic.Open("83", "8301", first, 5, "08:00", "18:00");
+            Clinic.Book(830001, "83", "8301", first.AddHours(18), "周一", "440101199001010831", "13900000831");
+            Clinic.Book(830002, "83", "8301", second.AddHours(8), "周二", "440101199001010832", "13900000832");
+            Clinic.Book(830003, "83", "8301", second.AddHours(18), "周三", "440101199001010833", "13900000833");
+            Func<XElement> grid = () => XElement.Parse(Post("SelectASInfoNew", "register_Id", "", "idCard", "", "dt1", first.ToString("yyyy-MM-dd"), "dt2", second.ToString("yyyy-MM-dd") + " 23:59:59",
+                "deptId", "83", "docId", "-1", "typ", "2", "timeType", "1", "PatTelephone", "", "PatIdCard", "", "appointmentType", "-1").Element("html").Value);
+
+            string[][] rows = grid().Elements("tr").Select(tr => tr.Elements("td").Select(td => td.Value).ToArray()).ToArray();
+            Assert.Equal(3, rows.Length);
+            Assert.Equal(new[] { "周一", "周三" }, rows.Single(r => r.Contains("周一")).Skip(1));
+            Assert.Equal(new[] { "", "周二" }, rows.Single(r => r.Contains("周二")).Skip(1));
+
+            Site.Sql("UPDATE ARS_APPOINTMENT_REGISTER SET INVALID=1 WHERE DOC_ID='8301'");
+            Assert.Empty(grid().Elements());
+        }
+
+        [Fact]
         public void PatientsAreLookedUpByCardOutpatientAndInpatientIdWithTheNameMasked()
         {
             Site.Sql("INSERT INTO OUT_PAT(OUT_PAT_ID, OUT_PAT_CODE, OUT_PAT_NAME, PAT_IDCARD, SEX, TELPHONE, PAT_ACCOUNT_ID, OUT_CARD_ID, CARD_ID) VALUES(1001, 'MZ1001', '欧阳小明', '440101199001011001', '1', '13900001001', 5, 6, 'K1001')");
@@ -83,6 +104,11 @@ namespace IXRANOR.Tests
             Assert.Equal("ZY2001", Post("SelectZyPatInfoByPatInHosId", "patInHosId", "2001").Element("dt").Element("row").Element("IN_PAT_ID").Value);
             Assert.Equal("MZ1001", Post("GetCardIdByInPatId", "InPatId", "ZY2001").Element("result").Value);
             Assert.Equal("K1001", Post("SelectInfoById", "registerId", "MZ1001").Element("dt").Element("row").Element("CARD_ID").Value);
+            using (Site.Setting("ARSHuLianHuTongServersConfig_NEW", "IsOpen", "1"))
+            {
+                Post("SelectInfoById", "registerId", "MZ1001");
+            }
+            Assert.NotNull(Site.Scalar("SELECT 1 FROM STUB_INTEROP_MESSAGE WHERE METHOD='PatientInfoQuery' AND BODY LIKE '%<OutPatId>1001</OutPatId>%'"));
         }
 
         [Fact]

@@ -42,10 +42,12 @@ namespace IXRANOR.Tests
             using (Site.Setting("ARSHuLianHuTongServersConfig", "IsOpen", "1"))
             {
                 HISDataObj user = Now();
-                user.DeptId = "2402";
+                user.DeptId = "2499";
                 Assert.True(new FDeptInfo(user).InsertDeptInfo(new AppointmentDeptInfo { DeptId = "2402", DeptName = "口腔科", HospitalId = "1" }));
             }
-            Assert.Contains("<organizationId>2402</organizationId>", (string)Site.Scalar("SELECT BODY FROM STUB_INTEROP_MESSAGE WHERE METHOD='OrganizationDetailQuery' ORDER BY AUTO_ID DESC LIMIT 1"));
+            string body = (string)Site.Scalar("SELECT BODY FROM STUB_INTEROP_MESSAGE WHERE METHOD='OrganizationDetailQuery' ORDER BY AUTO_ID DESC LIMIT 1");
+            Assert.Contains("<organizationId>2402</organizationId>", body);
+            Assert.Contains("<organizationName>口腔科</organizationName>", body);
         }
 
         [Fact]

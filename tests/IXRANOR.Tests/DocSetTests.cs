@@ -44,6 +44,15 @@ namespace IXRANOR.Tests
 
             Assert.Equal("<option value = '1'>初诊</option><option value = '2'>复诊</option>", site.Post("DocSet.aspx", "getAppointType").Element("result").Value);
             Assert.Contains("<option value = '15'>电话</option>", site.Post("DocSet.aspx", "GetAppointSource").Element("result").Value);
+            Site.Sql("INSERT INTO APPOINTMENT_SOURCE(APPOINTMENT_TYPE_ID, APPOINTMENT_TYPE_NAME) VALUES(99, '转诊&复查')");
+            try
+            {
+                Assert.Contains("<option value = '99'>转诊&amp;复查</option>", site.Post("DocSet.aspx", "GetAppointSource").Element("result").Value);
+            }
+            finally
+            {
+                Site.Sql("DELETE FROM APPOINTMENT_SOURCE WHERE APPOINTMENT_TYPE_ID=99");
+            }
 
             Site.Sql("INSERT INTO APPOINTMENT_TIME(TIME_DIAN, DEPT_ID) VALUES('08:00', '0'), ('08:30', '0'), ('14:00', '0')");
             int morning = int.Parse(site.Post("DocSet.aspx", "countMax", "workTime", "10").Element("countMax").Element("row").Element("MAX_COUNT").Value);

@@ -31,6 +31,28 @@ namespace IXRANOR.Tests
         }
 
         [Fact]
+        public void AStoppedSessionKeepsItsCellAndBookedNamesAreShownAsText()
+        {
+            DateTime day = DateTime.Today.AddDays(4);
+            Clinic.Open("63", "6301", day, 3, "08:00", "08:30");
+            Site.Sql("INSERT INTO OUT_WATCH_SCHEDULE(WATCH_SCHEDULE_ID, HOSPITAL_ID, DEPT_ID, USER_SYS_ID, REGISTER_CLASS_ID, APPOINTMENT_LIMITS, TOTAL_LIMITS, CYCLE_ID, WORK_DATE, WATCH_SCHEDULE, CREATE_TIME)"
+                + " SELECT WATCH_SCHEDULE_ID + 1, HOSPITAL_ID, DEPT_ID, USER_SYS_ID, REGISTER_CLASS_ID, APPOINTMENT_LIMITS, TOTAL_LIMITS, CYCLE_ID, DATE_ADD(WORK_DATE, INTERVAL 1 DAY), 1, NOW()"
+                + " FROM OUT_WATCH_SCHEDULE WHERE USER_SYS_ID='6301'");
+            Clinic.Book(630001, "63", "6301", day.AddHours(8), "甲&乙", "440101199001010631", "13900000631");
+
+            string html;
+            using (Site.Setting("AppointmentConfig", "IsOpenOutPatName", "1"))
+            {
+                html = site.Post("PatAppointment.aspx", "GetDocAppointInfo", "deptId", "63", "docId", "-1", "strDate", day.ToString("yyyy-MM-dd"), "appointType", "0",
+                    "type", "1", "isCanAppointToday", "1").Element("html").Value;
+            }
+            Assert.Contains("<span>甲&amp;乙</span>", html);
+            string header = html.Split(new[] { "</tr>" }, StringSplitOptions.None)[1];
+            string doctor = html.Split(new[] { "<tr>" }, StringSplitOptions.None).Single(r => r.StartsWith("<td>医生6301</td>"));
+            Assert.Equal(Regex.Matches(header, "<td cycId=").Count + 1, Regex.Matches(doctor, "<td").Count);
+        }
+
+        [Fact]
         public void TheStaffPageListsDepartmentsDoctorsRoomsAndTheBookingAnywayGrid()
         {
             DateTime day = DateTime.Today.AddDays(3);
