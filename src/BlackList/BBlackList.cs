@@ -96,9 +96,9 @@ namespace IXRANOR.BlackList
                         fontColor = "red";
                     }
                     sb.Append("<tr id='" + dr["AUTO_ID"] + "' ondblclick='DbClick(this)' style='color:" + fontColor + "'>");
-                    sb.Append("<td>" + dr["LIMIT_ITEM"] + "</td>");
+                    sb.Append("<td>" + System.Web.HttpUtility.HtmlEncode(dr["LIMIT_ITEM"].ToString()) + "</td>");
                     sb.Append("<td>" + dr["CREATE_TIME"] + "</td>");
-                    sb.Append("<td>" + dr["CREATE_OPERATOR"] + "</td>");
+                    sb.Append("<td>" + System.Web.HttpUtility.HtmlEncode(dr["CREATE_OPERATOR"].ToString()) + "</td>");
                     if (dr["FLAG_INVALID"].ToString() == "True")
                     {
                         sb.Append("<td>" + dr["INVALID_TIME"] + "</td>");
@@ -107,7 +107,7 @@ namespace IXRANOR.BlackList
                     {
                         sb.Append("<td>" + "" + "</td>");
                     }
-                    sb.Append("<td>" + dr["INVALID_OPERATOR"] + "</td>");
+                    sb.Append("<td>" + System.Web.HttpUtility.HtmlEncode(dr["INVALID_OPERATOR"].ToString()) + "</td>");
                     sb.Append("<td>" + (dr["FLAG_INVALID"].ToString()=="True"?"是":"否") + "</td>");
                     if (dr["FLAG_INVALID"].ToString() == "True")
                     {
@@ -119,8 +119,9 @@ namespace IXRANOR.BlackList
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                ErrorLog.AddErrorLog("1", ex, GetType().Name);
                 sb = new StringBuilder();
             }
             zxas.AddTextParam("htmlStr", sb.ToString());

@@ -122,7 +122,7 @@ namespace IXRANOR.InternetAppointmentRegister
                     }
                 }
             }
-            tableStr = tableStr + "<table>";
+            tableStr = tableStr + "</table>";
             xmlSend.AddTextParam("result", tableStr);
             xmlSend.AddTextParam("outdeptid", outDeptId);//外诊科室Id
             xmlSend.Send(response);
@@ -397,9 +397,9 @@ namespace IXRANOR.InternetAppointmentRegister
                 ZYARSDAL.ErrorLog.AddErrorLog("", ex, "BPatAppointmentIndex>QueryOutWatchByDeptClass");
             }
             xmlSend.AddTextParam("result", result);
-            // If the try block failed before ds was filled, ds is the empty DataSet, and Tables[0]
-            // throws here, outside the catch.
-            xmlSend.AddCollectParam("outWatchList", ds.Tables[0]);
+            // If the try block failed before ds was filled, ds is the empty DataSet and an empty
+            // list is sent.
+            xmlSend.AddCollectParam("outWatchList", ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable());
             xmlSend.AddTextParam("tableHtml", tableHtml);
             xmlSend.AddTextParam("DateStr", dateStr);
             xmlSend.Send(response);
@@ -517,7 +517,7 @@ namespace IXRANOR.InternetAppointmentRegister
                         xmlSend.Send(response);
                         return;
                     }
-                    DataTable dtResult = selectItems.CopyToDataTable<DataRow>();
+                    DataTable dtResult = selectItems.CopyToDataTable<DataRow>().DefaultView.ToTable(true, "WORK_DATE");
                     if (dtResult != null && dtResult.Rows.Count > 0)
                     {
                         DataSet[] dss = new DataSet[dtResult.Rows.Count];
@@ -593,15 +593,15 @@ namespace IXRANOR.InternetAppointmentRegister
 
                                 int appointCount = 0;
                                 //  < 0 不限制
-                                int introdayHouNum = 0;
+                                int introdayHouNum = (limitTimesNum < 0) ? int.MaxValue : 0;
                                 if (!(limitTimesNum < 0))
                                 {
                                     // The bookable count is the smaller of the slot count and the
                                     // limit, and a limit of 0 means the slot count alone applies.
                                     // For example, 20 slots with a limit of 15 and 6 registered
                                     // gives appointCount 15 and introdayHouNum 9. A negative limit
-                                    // skips this block, so introdayHouNum stays 0 and no time can
-                                    // be picked.
+                                    // skips this block, so no limit applies and the count is that
+                                    // of the times that can be picked.
                                     appointCount = (tempAppointCount >= limitTimesNum && limitTimesNum != 0) ? (limitTimesNum) : (tempAppointCount);
                                     introdayHouNum = (appointCount - registeredNum);
                                 }
@@ -731,7 +731,7 @@ namespace IXRANOR.InternetAppointmentRegister
             xmlSend.AddTextParam("result", result);
             // The doctor table is sent even when the schedule lookup found nothing. It is empty if
             // the lookup threw before docinfodata was filled.
-            xmlSend.AddCollectParam("docInfoList", docinfodata.Tables[0]);
+            xmlSend.AddCollectParam("docInfoList", docinfodata.Tables.Count > 0 ? docinfodata.Tables[0] : new DataTable());
             xmlSend.AddTextParam("tableHtml", tableHtml);
             xmlSend.Send(response);
         }
@@ -1052,7 +1052,7 @@ namespace IXRANOR.InternetAppointmentRegister
                     }
                 }
             }
-            result = result + "<table>";
+            result = result + "</table>";
             xmlSend.AddTextParam("result", result);
             xmlSend.Send(response);
         }

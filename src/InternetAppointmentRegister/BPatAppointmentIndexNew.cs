@@ -163,8 +163,9 @@ namespace IXRANOR.InternetAppointmentRegister
                     strHtml = strHtml + "</div>";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ZYARSDAL.ErrorLog.AddErrorLog("", ex, "BPatAppointmentIndexNew>GetSelHospitalHTML");
                 return "";
             }
             return strHtml;
@@ -224,7 +225,6 @@ namespace IXRANOR.InternetAppointmentRegister
                 url = ArsPostEncryption.Encode(url);
                 strHtml.Append(" <a class='aDept' href =\"DoctorScheduling.aspx?id=" + url +"\" >" + dr["DEPT_NAME"].ToString() + "</a> ");
             }      
-            strHtml.Append(" </div> ");
             strHtml.Append(" </div> ");
                          
             return strHtml.ToString();

@@ -139,14 +139,14 @@ namespace IXRANOR.PhnoeAppointmentRegister
                         }
                     }
                     // Every item above ends with a comma; the last character is cut before the
-                    // closing bracket.
-                    if (jsonSecondBuilder.Length > 0)
+                    // closing bracket, unless only the opening bracket is there.
+                    if (jsonSecondBuilder.Length > 1)
                     {
                         jsonSecondBuilder.Length = jsonSecondBuilder.Length - 1;
                     }
                     jsonSecondBuilder.Append("]");
 
-                    if (jsonFirstBuilder.Length > 0)
+                    if (jsonFirstBuilder.Length > 1)
                     {
                         jsonFirstBuilder.Length = jsonFirstBuilder.Length - 1;
                     }

@@ -62,7 +62,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
             ZYUtilTools.ZYXmlAjaxSend send = new ZYUtilTools.ZYXmlAjaxSend();
             if (hisDataObj == null)
             {
-                new HISDataObj(default(DateTime));
+                hisDataObj = new HISDataObj(default(DateTime));
             }
             AppointmentDocInfoBll bll = new AppointmentDocInfoBll(hisDataObj);
             string deptId = get.GetTextValue("deptId");
@@ -136,7 +136,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
             //是否按分时预约的方式分配
             string isSetAppointmentLimitsByType = ConfigARS.GetConfigValueForValue("WatchSchedultConfig", "SetAppointmentLimitsByType");
             // Blank config counts as "0". Below, modes "2" and "3" build filtered tables, and only
-            // "1" and "2" send them.
+            // "2" sends them.
             isSetAppointmentLimitsByType = string.IsNullOrEmpty(isSetAppointmentLimitsByType) ? "0" : isSetAppointmentLimitsByType;
             string docSysId = get.GetTextValue("docSysId");
             string guahaoDate = get.GetTextValue("date");
@@ -159,7 +159,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
                         // TIME_DIAN_ID_STR values are gathered into a quoted list for an IN
                         // filter.
                         DataRow[] rows1 = dsOutWatch.Tables[1].Select(" APPOINTMENT_TYPE = -2");
-                        timeDt1 = rows1.CopyToDataTable();
+                        timeDt1 = rows1.Length == 0 ? dsOutWatch.Tables[1].Clone() : rows1.CopyToDataTable();
                         timeDt1.Columns.Add("TIME_COUNT", typeof(int));
                         foreach (DataRow dr in timeDt1.Rows)
                         {
@@ -209,7 +209,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
                             // Tables[1]. When none were gathered, this step is skipped and timeDt
                             // stays null.
                             DataRow[] rows = dsOutWatch.Tables[0].Select(" AUTO_ID in (" + timeDianIdStr + ")");
-                            timeDt = rows.CopyToDataTable();
+                            timeDt = rows.Length == 0 ? dsOutWatch.Tables[0].Clone() : rows.CopyToDataTable();
                         }
                     }
                 }
@@ -220,9 +220,8 @@ namespace IXRANOR.PhnoeAppointmentRegister
                 send.Send(response);
                 return;
             }
-            // Modes 1 and 2 send only the filtered tables, and result is 1 only when timeDt was
-            // built.
-            if (isSetAppointmentLimitsByType == "1" || isSetAppointmentLimitsByType == "2")
+            // Mode 2 sends only the filtered tables, and result is 1 only when timeDt was built.
+            if (isSetAppointmentLimitsByType == "2")
             {
                 send.AddTextParam("result", timeDt != null ? "1" : "0");
                 if (timeDt != null && timeDt.Rows.Count > 0)
@@ -245,7 +244,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
             else
             {
                 // dsOutWatch is non-null here, so result is always 1. Any other mode, including
-                // "0" and "3", sends both unfiltered tables.
+                // "0", "1" and "3", sends both unfiltered tables.
                 send.AddTextParam("result", dsOutWatch != null ? "1" : "0");
                 send.AddCollectParam("OutWarchList", dsOutWatch.Tables[0]);
                 send.AddCollectParam("OutWarchList2", dsOutWatch.Tables[1]);

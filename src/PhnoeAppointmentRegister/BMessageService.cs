@@ -176,6 +176,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
       {
         sm.AddSmsMessageSend(telPhone, message, messageFlag, "MessageSendNew", "");
       }
+      zyXmlAjaxSend.Send(response);
     }
 
     /// <summary>
@@ -198,7 +199,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
       }
       var sm = new WebSericeForSMS(hisDataObj);
       sm.AddSmsMessageSend(telPhone, message, messageFlag, "MessageSend", "");
-
+      zyXmlAjaxSend.Send(response);
     }
   }
 }

@@ -22,6 +22,9 @@ namespace IXRANOR.Tests
         {
             Assert.Equal("True", site.Post("BlackList.aspx", "AddBlackList", "LimitType", "1", "LimitItem", "J14-13900000001", "LimitWay", "1", "Invalid", "0",
                 "CreateOperator", "甲", "InvalidOperator", "").Element("result").Value);
+            Assert.Equal("True", site.Post("BlackList.aspx", "AddBlackList", "LimitType", "1", "LimitItem", "J14-R&D", "LimitWay", "1", "Invalid", "0",
+                "CreateOperator", "甲", "InvalidOperator", "").Element("result").Value);
+            Assert.Contains(Rows("flag", "0"), r => r[1] == "J14-R&D");
             string[] row = Rows("flag", "0").Single(r => r[1] == "J14-13900000001");
             Assert.Equal("否", row[6]);
 

@@ -32,6 +32,9 @@ namespace IXRANOR.Tests
             Assert.Equal("1", depts.Element("result").Value);
             Assert.Contains(JArray.Parse(depts.Element("firseDept").Value), c => (string)c["name"] == "J17内科91");
             Assert.Contains(JArray.Parse(depts.Element("secondeDept").Value), d => (string)d["id"] == "91");
+            Site.Sql("INSERT INTO APPOINTMENT_DEPT_INFO(DEPT_ID, DEPT_NAME, HOSPITAL_ID) VALUES('9190', '无排班科', '2')");
+            XElement none = site.Post("DeptSelect.aspx", "selectDeptInfo", "hospitalId", "2");
+            Assert.Equal(new[] { "1", "[]", "[]" }, new[] { none.Element("result").Value, none.Element("firseDept").Value, none.Element("secondeDept").Value });
 
             Assert.Equal("9101", site.Post("DoctorSelect.aspx", "QueryDoctor", "deptId", "91").Element("DocInfoList").Element("row").Element("DOC_ID").Value);
             XElement detail = site.Post("DoctorSelect.aspx", "QueryDoctorDetail", "docSysId", "9101");
@@ -39,6 +42,12 @@ namespace IXRANOR.Tests
             XElement[] times = site.Post("DoctorSelect.aspx", "QueryOutWatchTimesByDay", "docSysId", "9101", "date", date).Element("OutWarchList").Elements("row").ToArray();
             Assert.Equal(new[] { "08:00:00", "08:30:00", "09:00:00" }, times.Select(t => t.Element("TIME_DIAN").Value));
             Assert.All(times, t => Assert.Equal("1", t.Element("FALG_CAN_APPOINTMENT").Value));
+            using (Site.Setting("WatchSchedultConfig", "SetAppointmentLimitsByType", "1"))
+            {
+                XElement modeOne = site.Post("DoctorSelect.aspx", "QueryOutWatchTimesByDay", "docSysId", "9101", "date", date);
+                Assert.Equal("1", modeOne.Element("result").Value);
+                Assert.Equal(3, modeOne.Element("OutWarchList").Elements("row").Count());
+            }
             Assert.Equal("1", site.Post("DoctorSelect.aspx", "CheckIsCanAppointment", "docSysId", "9101", "currentDate", date).Element("result").Value);
             Assert.Equal("0", site.Post("DoctorSelect.aspx", "CheckIsCanAppointment", "docSysId", "9101", "currentDate", day.AddDays(1).ToString("yyyy-MM-dd")).Element("result").Value);
 

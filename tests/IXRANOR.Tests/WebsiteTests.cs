@@ -68,6 +68,20 @@ namespace IXRANOR.Tests
         }
 
         [Fact]
+        public void EachFreeTimeIsOfferedOnceAcrossADoctorsSessionsAndAnUnlimitedSessionIsBookable()
+        {
+            DateTime day = DateTime.Today.AddDays(1);
+            string morning = Clinic.Open("163", "16301", day, -1, "08:00", "08:30", "14:00");
+            Site.Sql("INSERT INTO OUT_CYCLE(CYCLE_NAME, CYCLE_START, CYCLE_END) VALUES('下午163', '14:00', '17:00')");
+            string afternoon = Site.Scalar("SELECT CYCLE_ID FROM OUT_CYCLE WHERE CYCLE_NAME='下午163'").ToString();
+            Site.Sql("INSERT INTO OUT_WATCH_SCHEDULE(WATCH_SCHEDULE_ID, HOSPITAL_ID, DEPT_ID, USER_SYS_ID, REGISTER_CLASS_ID, APPOINTMENT_LIMITS, TOTAL_LIMITS, CYCLE_ID, WORK_DATE, CREATE_TIME)"
+                + " VALUES(163019999, '1', '163', '16301', 1, 5, 5, @cycle, @day, NOW())", "@cycle", afternoon, "@day", day.Date);
+
+            string times = Post("QueryDoctorInfo", "docSysId", "16301", "deptId", "163", "datePartStr", day.ToString("yyyy-MM-dd"), "cycleTimeId", morning + "," + afternoon).Element("tableHtml").Value;
+            Assert.Equal(new[] { "08:00", "08:30", "14:00" }, Regex.Matches(times, "name='timeId' value='([^']+)'").Cast<Match>().Select(m => m.Groups[1].Value));
+        }
+
+        [Fact]
         public void TheWebsiteFragmentsListAndPageMyBookingsAndTheirCancelLinkCancels()
         {
             string classId = Tomorrow("162");
