@@ -28,7 +28,8 @@ public class jmsyyptguest : WebService
         "WORK_DATE", "START_TIME", "END_TIME", "PAY", "MEMO", "NAME", "SEX", "BIRTH", "CARD_ID", "CARD_TYPE", "CERT_TYPE", "CERT_NO", "TEL", "PHONE", "SOURCE", "STATE" }.Concat(Evaluation.Split(',')).ToArray();
     // column order of the booking answers (doBespOrder, doBespOrderPerson)
     private static readonly string[] Booked = { "ORDER_ID", "HOS_ID", "CYCLE_ID", "REGISTER_CLASS_ID", "DEPT_ID", "DEPT_NAME", "SUBJECT_ID", "SUBJECT_NAME", "APPOINTMENT_TYPE", "DOC_ID", "DOC_NAME",
-        "WORK_DATE", "START_TIME", "END_TIME", "PAY", "MEMO", "NAME", "SEX", "CARD_ID", "CARD_TYPE", "TEL", "PHONE", "CERT_TYPE" };
+        "WORK_DATE", "START_TIME", "END_TIME", "PAY", "MEMO", "NAME", "SEX", "CARD_ID", "CARD_TYPE", "TEL", "PHONE", "CERT_TYPE", "CERT_NO",
+        "SOURCE", "PAY_SOURCE" };
     private static readonly string[] Doctor = { "HOS_ID", "DOC_ID", "NAME", "SEX", "BIRTH", "CERT_TYPE", "CERT_NO", "DEPT_ID", "BECOME_DOC_YEAR", "POSITION", "POST_TITLE", "POST_TITLE_NAME",
         "EDUCATION", "DEGREE", "TEL", "SPECIALTY", "INTRODUCTION", "TOTAL_NUM", "REGISTER_NUM" };
 

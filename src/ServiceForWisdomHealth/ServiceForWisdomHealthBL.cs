@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using System.Security;
 
 namespace IXRANOR.ServiceForWisdomHealth
 {
@@ -86,13 +87,13 @@ namespace IXRANOR.ServiceForWisdomHealth
                         outValue.Append(row["DEPT_CODE"].ToString());
                         outValue.Append("</departmentCode>");
                         outValue.Append("<departmentName>");
-                        outValue.Append(row["DEPT_NAME"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["DEPT_NAME"].ToString()));
                         outValue.Append("</departmentName>");
                         outValue.Append("<departmentLocation>");
-                        outValue.Append(row["DEPT_ADDRESS"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["DEPT_ADDRESS"].ToString()));
                         outValue.Append("</departmentLocation>");
                         outValue.Append("<memo>");
-                        outValue.Append(row["MEMO"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["MEMO"].ToString()));
                         outValue.Append("</memo>");
                         outValue.Append("</schedule>");
                     }               
@@ -159,13 +160,13 @@ namespace IXRANOR.ServiceForWisdomHealth
                         outValue.Append(row["DEPT_CODE"].ToString());
                         outValue.Append("</departmentCode>");
                         outValue.Append("<departmentName>");
-                        outValue.Append(row["DEPT_NAME"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["DEPT_NAME"].ToString()));
                         outValue.Append("</departmentName>");
                         outValue.Append("<departmentLocation>");
-                        outValue.Append(row["DEPT_ADDRESS"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["DEPT_ADDRESS"].ToString()));
                         outValue.Append("</departmentLocation>");
                         outValue.Append("<memo>");
-                        outValue.Append(row["MEMO"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["MEMO"].ToString()));
                         outValue.Append("</memo>");
                         #region 排班信息
 
@@ -173,16 +174,16 @@ namespace IXRANOR.ServiceForWisdomHealth
                         outValue.Append(row["USER_CODE"].ToString());
                         outValue.Append("</doctorCode>");
                         outValue.Append("<doctorName>");
-                        outValue.Append(row["UESR_NAME"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["UESR_NAME"].ToString()));
                         outValue.Append("</doctorName>");
                         outValue.Append("<doctorSex>");
                         outValue.Append(row["SEX_ID"].ToString());
                         outValue.Append("</doctorSex>");
                         outValue.Append("<doctorTitle>");
-                        outValue.Append(row["POST_TITLE_NAME"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["POST_TITLE_NAME"].ToString()));
                         outValue.Append("</doctorTitle>");
                         outValue.Append("<doctorIntroduction>");
-                        outValue.Append(row["DOC_DESCRIPTION"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["DOC_DESCRIPTION"].ToString()));
                         outValue.Append("</doctorIntroduction>");
                         outValue.Append("<isExpert>");
                         outValue.Append("");
@@ -191,7 +192,7 @@ namespace IXRANOR.ServiceForWisdomHealth
                         outValue.Append(row["REGISTER_CLASS_ID"].ToString());
                         outValue.Append("</registerType>");
                         outValue.Append("<registerTypeName>");
-                        outValue.Append(row["REGISTER_CLASS_NAME"].ToString());
+                        outValue.Append(SecurityElement.Escape(row["REGISTER_CLASS_NAME"].ToString()));
                         outValue.Append("</registerTypeName>");
                         outValue.Append("<registerFee>");
                         outValue.Append(row["PRICE_FIRST"].ToString());
@@ -302,29 +303,29 @@ namespace IXRANOR.ServiceForWisdomHealth
                     outValue.Append(row["DEPT_CODE"].ToString());
                     outValue.Append("</departmentCode>");
                     outValue.Append("<departmentName>");
-                    outValue.Append(row["DEPT_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["DEPT_NAME"].ToString()));
                     outValue.Append("</departmentName>");
                     outValue.Append("<departmentLocation>");
-                    outValue.Append(row["DEPT_ADDRESS"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["DEPT_ADDRESS"].ToString()));
                     outValue.Append("</departmentLocation>");
                     outValue.Append("<memo>");
-                    outValue.Append(row["MEMO"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["MEMO"].ToString()));
                     outValue.Append("</memo>");
                     #region 排班信息
                     outValue.Append("<doctorCode>");
                     outValue.Append(row["USER_CODE"].ToString());
                     outValue.Append("</doctorCode>");
                     outValue.Append("<doctorName>");
-                    outValue.Append(row["UESR_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["UESR_NAME"].ToString()));
                     outValue.Append("</doctorName>");
                     outValue.Append("<doctorSex>");
                     outValue.Append(row["SEX_ID"].ToString());
                     outValue.Append("</doctorSex>");
                     outValue.Append("<doctorTitle>");
-                    outValue.Append(row["POST_TITLE_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["POST_TITLE_NAME"].ToString()));
                     outValue.Append("</doctorTitle>");
                     outValue.Append("<doctorIntroduction>");
-                    outValue.Append(row["DOC_DESCRIPTION"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["DOC_DESCRIPTION"].ToString()));
                     outValue.Append("</doctorIntroduction>");
                     outValue.Append("<isExpert>");
                     outValue.Append("");
@@ -333,7 +334,7 @@ namespace IXRANOR.ServiceForWisdomHealth
                     outValue.Append(row["REGISTER_CLASS_ID"].ToString());
                     outValue.Append("</registerType>");
                     outValue.Append("<registerTypeName>");
-                    outValue.Append(row["REGISTER_CLASS_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["REGISTER_CLASS_NAME"].ToString()));
                     outValue.Append("</registerTypeName>");
                     outValue.Append("<registerFee>");
                     outValue.Append(row["PRICE_FIRST"].ToString());
@@ -518,12 +519,12 @@ namespace IXRANOR.ServiceForWisdomHealth
             outValue.Append("<interface>");
             outValue.Append("<code>0</code><message>成功</message>");
             outValue.Append("<hospitalCode>").Append(hospitalCode).Append("</hospitalCode>");
-            outValue.Append("<hospitalName>").Append(hospitalName).Append("</hospitalName>");
+            outValue.Append("<hospitalName>").Append(SecurityElement.Escape(hospitalName)).Append("</hospitalName>");
             outValue.Append("<departmentCode>").Append(deptCode).Append("</departmentCode>");
-            outValue.Append("<departmentName>").Append(deptName).Append("</departmentName>");
-            outValue.Append("<departmentLocation>").Append(deptLocation).Append("</departmentLocation>");
+            outValue.Append("<departmentName>").Append(SecurityElement.Escape(deptName)).Append("</departmentName>");
+            outValue.Append("<departmentLocation>").Append(SecurityElement.Escape(deptLocation)).Append("</departmentLocation>");
             outValue.Append("<doctorCode>").Append(docCode).Append("</doctorCode>");
-            outValue.Append("<doctorName>").Append(docName).Append("</doctorName>");
+            outValue.Append("<doctorName>").Append(SecurityElement.Escape(docName)).Append("</doctorName>");
             outValue.Append("<isExpert>").Append(isExpert).Append("</isExpert>");
             outValue.Append("<registerType>").Append(patInfo.AppointTypeId).Append("</registerType>");
             outValue.Append("<registerFee>").Append(feeDes).Append("</registerFee>");
@@ -614,7 +615,7 @@ namespace IXRANOR.ServiceForWisdomHealth
             else if (minute <= 45) minute = 46;
             else minute = 1;
 
-            DateTime bTime = DateTime.Parse(systemDate.ToString("yyyy-MM-dd HH:") + minute.ToString());
+            DateTime bTime = DateTime.Parse(systemDate.ToString("yyyy-MM-dd HH:") + minute.ToString()).AddHours(minute == 1 ? 1 : 0);
             DateTime eTime = bTime.AddMinutes(15);
             if (dt != null && dt.Rows.Count > 0)
             {
@@ -635,36 +636,36 @@ namespace IXRANOR.ServiceForWisdomHealth
                 #endregion
 
                 //循环排班数据                  
-                foreach (DataRow row in ds.Tables[0].Rows)
+                foreach (DataRow row in dt.Rows)
                 {
                     outValue.Append("<schedule>");
                     outValue.Append("<departmentCode>");
                     outValue.Append(row["DEPT_CODE"].ToString());
                     outValue.Append("</departmentCode>");
                     outValue.Append("<departmentName>");
-                    outValue.Append(row["DEPT_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["DEPT_NAME"].ToString()));
                     outValue.Append("</departmentName>");
                     outValue.Append("<departmentLocation>");
-                    outValue.Append(row["DEPT_ADDRESS"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["DEPT_ADDRESS"].ToString()));
                     outValue.Append("</departmentLocation>");
                     outValue.Append("<memo>");
-                    outValue.Append(row["MEMO"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["MEMO"].ToString()));
                     outValue.Append("</memo>");
                     #region 排班信息
                     outValue.Append("<doctorCode>");
                     outValue.Append(row["USER_CODE"].ToString());
                     outValue.Append("</doctorCode>");
                     outValue.Append("<doctorName>");
-                    outValue.Append(row["UESR_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["UESR_NAME"].ToString()));
                     outValue.Append("</doctorName>");
                     outValue.Append("<doctorSex>");
                     outValue.Append(row["SEX_ID"].ToString());
                     outValue.Append("</doctorSex>");
                     outValue.Append("<doctorTitle>");
-                    outValue.Append(row["POST_TITLE_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["POST_TITLE_NAME"].ToString()));
                     outValue.Append("</doctorTitle>");
                     outValue.Append("<doctorIntroduction>");
-                    outValue.Append(row["DOC_DESCRIPTION"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["DOC_DESCRIPTION"].ToString()));
                     outValue.Append("</doctorIntroduction>");
                     outValue.Append("<isExpert>");
                     outValue.Append("");
@@ -673,7 +674,7 @@ namespace IXRANOR.ServiceForWisdomHealth
                     outValue.Append(row["REGISTER_CLASS_ID"].ToString());
                     outValue.Append("</registerType>");
                     outValue.Append("<registerTypeName>");
-                    outValue.Append(row["REGISTER_CLASS_NAME"].ToString());
+                    outValue.Append(SecurityElement.Escape(row["REGISTER_CLASS_NAME"].ToString()));
                     outValue.Append("</registerTypeName>");
                     outValue.Append("<registerFee>");
                     outValue.Append(row["PRICE_FIRST"].ToString());

@@ -83,12 +83,12 @@ namespace IXRANOR.WebService
             try
             {
 
-                // The delegate comes back through AsyncState and must be passed to EndInvoke to
-                // finish the async call.
-                PrintDel del = (PrintDel)ar.AsyncState;
+                // The delegate comes back through the AsyncResult and must be passed to EndInvoke to
+                // finish the async call; AsyncState carries the JSON of this call.
+                PrintDel del = (PrintDel)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate;
                 string webUrl = del.EndInvoke(ar);
                 //创建要传递的数据
-                byte[] postBytes = System.Text.Encoding.GetEncoding("utf-8").GetBytes(PJsonStr);
+                byte[] postBytes = System.Text.Encoding.GetEncoding("utf-8").GetBytes((string)ar.AsyncState);
 
                 //创建请求
                 WebRequest rq = WebRequest.Create(webUrl);
@@ -98,9 +98,10 @@ namespace IXRANOR.WebService
                     rq.Method = "POST";
                     rq.ContentType = "application/json;charset=UTF-8";
                     //创建输入流
-                    System.IO.Stream outstream = rq.GetRequestStream();
-                    outstream.Write(postBytes, 0, postBytes.Length);
-                    outstream.Close();
+                    using (System.IO.Stream outstream = rq.GetRequestStream())
+                    {
+                        outstream.Write(postBytes, 0, postBytes.Length);
+                    }
                 }
                 else
                 {
@@ -108,11 +109,12 @@ namespace IXRANOR.WebService
                 }
 
                 //发送请求并获取相应回应数据
-                WebResponse IIs_WebResponse = rq.GetResponse();
-                //直到request.GetResponse()程序才开始向目标网页发送Post请求
-                StreamReader responseStream = new StreamReader(IIs_WebResponse.GetResponseStream(), System.Text.Encoding.Default);
-                string html = responseStream.ReadToEnd();
-                IIs_WebResponse.Close();
+                using (WebResponse IIs_WebResponse = rq.GetResponse())
+                {
+                    //直到request.GetResponse()程序才开始向目标网页发送Post请求
+                    StreamReader responseStream = new StreamReader(IIs_WebResponse.GetResponseStream(), System.Text.Encoding.Default);
+                    string html = responseStream.ReadToEnd();
+                }
             }
             catch (Exception e)
             { ErrorLog.AddErrorLog("", e, ""); }//页面调用其他公用方法时异常不做处理
@@ -133,7 +135,7 @@ namespace IXRANOR.WebService
                 if (PJsonStr != "")
                 {
                     PrintDel del = new PrintDel(this.Print);
-                    IAsyncResult objResult = del.BeginInvoke(PushMessageUrl, new AsyncCallback(CallbackMethod), del);
+                    IAsyncResult objResult = del.BeginInvoke(PushMessageUrl, new AsyncCallback(CallbackMethod), PJsonStr);
                 }
 
             }

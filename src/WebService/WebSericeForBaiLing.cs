@@ -85,6 +85,7 @@ namespace IXRANOR.WebService
                     WebRequestData.ContentType = "application/json;charset=UTF-8";
                     // The POST has no body; all data travels in the query string.
                     System.IO.Stream newStream = WebRequestData.GetRequestStream();
+                    newStream.Close();
                 }
                 else
                 {
@@ -130,6 +131,7 @@ namespace IXRANOR.WebService
                     WebRequestData.Method = "POST";
                     WebRequestData.ContentType = "application/json;charset=UTF-8";
                     System.IO.Stream newStream = WebRequestData.GetRequestStream();
+                    newStream.Close();
                 }
                 else
                 {
@@ -176,7 +178,7 @@ namespace IXRANOR.WebService
 
                 System.Text.StringBuilder strBuPara = new System.Text.StringBuilder();
                 // The payload uses single quotes and keeps a trailing comma before the closing
-                // brace. It goes unencoded in the JSON query parameter, so the receiving service
+                // brace. It goes URL-encoded in the JSON query parameter, so the receiving service
                 // must accept that form.
                 strBuPara.Append("{");
                 strBuPara.Append("'hospitalCode':'" + hospitalCode + "',");
@@ -191,7 +193,7 @@ namespace IXRANOR.WebService
                 strBuPara.Append("'RegisterTime':'" + RegisterTime.ToString("yyyy-MM-dd HH:mm:ss") /*时间格式 2015-10-15 16:20:15 */ + "',");
                 strBuPara.Append("'PageUrl':'" + PageUrl + "',");
                 strBuPara.Append("}");
-                string strUrlToGet = "?JSON=" + strBuPara.ToString();
+                string strUrlToGet = "?JSON=" + Uri.EscapeDataString(strBuPara.ToString());
 
                 System.Net.WebRequest WebRequestData = System.Net.WebRequest.Create(WebSericeURLAppRegPay + strUrlToGet);
                 string method = "POST";
@@ -200,6 +202,7 @@ namespace IXRANOR.WebService
                     WebRequestData.Method = "POST";
                     WebRequestData.ContentType = "application/json;charset=UTF-8";
                     System.IO.Stream newStream = WebRequestData.GetRequestStream();
+                    newStream.Close();
                 }
                 else
                 {
@@ -217,8 +220,7 @@ namespace IXRANOR.WebService
             }
             catch (Exception err)
             {
-                // The error is logged under the GetPatCard label.
-                ZYARSDAL.ErrorLog.AddErrorLog("", err, "GetPatCard");
+                ZYARSDAL.ErrorLog.AddErrorLog("", err, "RegisterPayByAppointment");
             }
             return strResult;
         }

@@ -92,12 +92,11 @@ namespace IXRANOR.WebService
             {
                 try
                 {
-                    // The JSON is built by concatenation, so quotes in the phone number or message
-                    // are not escaped. It is kept in a shared property that the callback reads
-                    // later, so overlapping sends on one object can post the wrong body.
-                    JSON_MessageSend = "{\"phoneNo\":\"" + telPhone + "\",\"message\":\"" + message + "\"}";
+                    // The phone number and message are written as JSON strings. The body is handed to
+                    // the callback with this call, so overlapping sends on one object each post their own.
+                    JSON_MessageSend = "{\"phoneNo\":" + Newtonsoft.Json.JsonConvert.ToString(telPhone) + ",\"message\":" + Newtonsoft.Json.JsonConvert.ToString(message) + "}";
                     PrintDel del = new PrintDel(this.Print);
-                    IAsyncResult objResult = del.BeginInvoke(100, new AsyncCallback(CallbackMethod), del);
+                    IAsyncResult objResult = del.BeginInvoke(100, new AsyncCallback(CallbackMethod), JSON_MessageSend);
                 }
                 catch (Exception e)
                 {
@@ -132,9 +131,9 @@ namespace IXRANOR.WebService
             {
                 try
                 {
-                    JSON_MessageSend = "{\"phoneNo\":\"" + telPhone + "\",\"message\":\"" + message + "\"}";
+                    JSON_MessageSend = "{\"phoneNo\":" + Newtonsoft.Json.JsonConvert.ToString(telPhone) + ",\"message\":" + Newtonsoft.Json.JsonConvert.ToString(message) + "}";
                     PrintDel del = new PrintDel(this.Print);
-                    IAsyncResult objResult = del.BeginInvoke(100, new AsyncCallback(CallbackMethod), del);
+                    IAsyncResult objResult = del.BeginInvoke(100, new AsyncCallback(CallbackMethod), JSON_MessageSend);
                 }
                 catch (Exception e)
                 {
@@ -157,10 +156,10 @@ namespace IXRANOR.WebService
         {
             try
             {
-                PrintDel del = (PrintDel)ar.AsyncState;
+                PrintDel del = (PrintDel)((System.Runtime.Remoting.Messaging.AsyncResult)ar).AsyncDelegate;
                 string XMLResult = del.EndInvoke(ar);
-                // Uses the current JSON_MessageSend, as set by the most recent send call.
-                byte[] postBytes = System.Text.Encoding.GetEncoding("utf-8").GetBytes(JSON_MessageSend);
+                // Uses the JSON of the send call that started this callback.
+                byte[] postBytes = System.Text.Encoding.GetEncoding("utf-8").GetBytes((string)ar.AsyncState);
 
                 System.Net.WebRequest WebRequestData = System.Net.WebRequest.Create(webPageRequestURL);
                 string method = "POST";
@@ -189,7 +188,7 @@ namespace IXRANOR.WebService
             {
                 // The message body is logged with the error; nothing is rethrown from this
                 // background thread.
-                ErrorLog.AddErrorLog("CallbackMethod", JSON_MessageSend + "||" + e, GetType().Name);
+                ErrorLog.AddErrorLog("CallbackMethod", (string)ar.AsyncState + "||" + e, GetType().Name);
             }//页面调用其他公用方法时异常不做处理
         }
 

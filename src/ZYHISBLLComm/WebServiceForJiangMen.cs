@@ -392,9 +392,9 @@ namespace ZYHISBLLComm
                         info.tel = item.SelectSingleNode("//c21").InnerText;
                         info.phone = item.SelectSingleNode("//c22").InnerText;
                         info.certificateType = item.SelectSingleNode("//c23").InnerText;
-                        info.certificateNo = item.SelectSingleNode("//c23").InnerText;
-                        info.appointmentSource = item.SelectSingleNode("//c23").InnerText;
-                        info.paySource = item.SelectSingleNode("//c23").InnerText;
+                        info.certificateNo = item.SelectSingleNode("//c24").InnerText;
+                        info.appointmentSource = item.SelectSingleNode("//c25").InnerText;
+                        info.paySource = item.SelectSingleNode("//c26").InnerText;
                       
                     }
                     ls_info.infoList.Add(info);
@@ -472,9 +472,9 @@ namespace ZYHISBLLComm
                         info.tel = item.SelectSingleNode("//c21").InnerText;
                         info.phone = item.SelectSingleNode("//c22").InnerText;
                         info.certificateType = item.SelectSingleNode("//c23").InnerText;
-                        info.certificateNo = item.SelectSingleNode("//c23").InnerText;
-                        info.appointmentSource = item.SelectSingleNode("//c23").InnerText;
-                        info.paySource = item.SelectSingleNode("//c23").InnerText;
+                        info.certificateNo = item.SelectSingleNode("//c24").InnerText;
+                        info.appointmentSource = item.SelectSingleNode("//c25").InnerText;
+                        info.paySource = item.SelectSingleNode("//c26").InnerText;
                     }
                     ls_info.infoList.Add(info);
                 }

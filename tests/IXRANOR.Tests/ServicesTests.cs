@@ -32,8 +32,9 @@ namespace IXRANOR.Tests
             Clinic.Open("221", "22101", day, 5, "08:00", "08:30");
             Site.Sql("UPDATE APPOINTMENT_DEPT_INFO SET DEPT_CODE='K221' WHERE DEPT_ID='221'");
             Site.Sql("UPDATE HOSPITAL SET HOSPITAL_CODE='H001' WHERE HOSPITAL_ID='1'");
+            Site.Sql("UPDATE APPOINTMENT_DEPT_INFO SET DEPT_ADDRESS='门诊1&2室' WHERE DEPT_ID='221'");
 
-            Assert.Contains(Call("getDeptInfoWithscheduled", "").Descendants("schedule"), s => s.Element("departmentCode").Value == "K221");
+            Assert.Contains(Call("getDeptInfoWithscheduled", "").Descendants("schedule"), s => s.Element("departmentCode").Value == "K221" && s.Element("departmentLocation").Value == "门诊1&2室");
             XElement schedule = Call("getDocInfoWithscheduledByDeptId", "<departmentCode>K221</departmentCode><startDateTime>" + day.ToString("yyyy-MM-dd") + "</startDateTime><endDateTime>"
                 + day.ToString("yyyy-MM-dd") + "</endDateTime>").Descendants("schedule").Single();
             Assert.Equal(new[] { "22101", "5", "5" }, new[] { schedule.Element("doctorCode").Value, schedule.Element("numTotal").Value, schedule.Element("numRemain").Value });
@@ -102,6 +103,8 @@ namespace IXRANOR.Tests
             Site.Sql("UPDATE STUB_PLATFORM_SCHEDULE SET TOTAL=3 WHERE PBID='PB1'");
             AppointmentInfo[] others = { client.AppointmentNotOwer(login.license, "H001", "PB1", "别人", "1", "", "1", "K9", "1", "440101199001012301", "", "", "").infoList.Single(),
                 client.AppointmentNotOwer(login.license, "H001", "PB1", "别人", "1", "", "1", "K10", "1", "440101199001012302", "", "", "").infoList.Single() };
+            Assert.Equal(new[] { "440101199001012301", "ARS" }, new[] { others[0].certificateNo, others[0].appointmentSource });
+            Assert.Equal("ARS", order.appointmentSource);
             Assert.Equal(others.Select(o => o.appointmentId + " " + o.cardId), client.GetAppointmentInfoNotOwer(login.license, "H001", "H001", "别人", "", "", "", "", "").infoList
                 .Select(i => i.appointmentId + " " + i.cardId));
 
@@ -163,14 +166,16 @@ namespace IXRANOR.Tests
         [Fact]
         public void TriageMessagesArePushedAndRepliesRead()
         {
-            new WebPageRequestForWebApp(new HISDataObj(DateTime.Now)).SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"J30\"}");
-            object body = null;
-            for (int i = 0; i < 300 && body == null; i++)
+            WebPageRequestForWebApp push = new WebPageRequestForWebApp(new HISDataObj(DateTime.Now));
+            push.SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"J30\"}");
+            push.SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"J30b\"}");
+            for (int i = 0; i < 300 && Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%J30%'")) < 2; i++)
             {
                 Thread.Sleep(100);
-                body = Site.Scalar("SELECT BODY FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%J30%'");
             }
-            Assert.Equal("{\"registerId\":\"J30\"}", body);
+            Thread.Sleep(500);
+            string bodies = (string)Site.Scalar("SELECT GROUP_CONCAT(BODY ORDER BY BODY SEPARATOR ' ') FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%J30%'");
+            Assert.Equal("{\"registerId\":\"J30\"} {\"registerId\":\"J30b\"}", bodies);
 
             WebPageRequestForWebApp.WebPageResponseJson reply = new WebPageRequestForWebApp.WebPageResponseJson("{\"success\":true,\"data\":{\"no\":3},\"list\":[1,2]}");
             Assert.Equal(true, reply.GetValueByKeyFromJsonObj("success"));
