@@ -173,7 +173,6 @@ namespace IXRANOR.Tests
             {
                 Thread.Sleep(100);
             }
-            Thread.Sleep(500);
             string bodies = (string)Site.Scalar("SELECT GROUP_CONCAT(BODY ORDER BY BODY SEPARATOR ' ') FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%J30%'");
             Assert.Equal("{\"registerId\":\"J30\"} {\"registerId\":\"J30b\"}", bodies);
 
