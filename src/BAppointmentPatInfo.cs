@@ -418,8 +418,8 @@ namespace IXRANOR
                     // 调用门诊挂号服务器调用接口---办理自助预约挂号业务
                     //调用挂号接口先WebServices调用 之后再call XmlServer
                     string result = fpat.InsertPatInfoForUnHasCard(register, phoneOrTel, register.DeptId);
-                    ajsend.AddTextParam("result", result.Split('|')[0].ToString() == "1" ? "1" : "0");
-                    ajsend.AddTextParam("registerId", result.Split('|')[1].ToString());
+                    ajsend.AddTextParam("result", result.Split('|')[0] == "1" ? "1" : "0");
+                    ajsend.AddTextParam("registerId", result.Split('|')[1]);
                     ajsend.Send(response);
                 }
                 else
@@ -684,7 +684,7 @@ namespace IXRANOR
                                 //生成调用地址
 
                                 IXRANOR.WebService.WebServiceProxyByPay wwd = new IXRANOR.WebService.WebServiceProxyByPay(newHisWebServcieUrl);
-                                string outputObj = (string)wwd.ExecuteQuery("AppointmentClinicAddRegisters", inputObj);
+                                string outputObj = (string)wwd.ExecuteQuery(methodName, inputObj);
 
                                 //判断是否调用成功
                                 if (outputObj == "" || outputObj == null)
@@ -715,8 +715,8 @@ namespace IXRANOR
                         }
                     }
 
-                    ajsend.AddTextParam("result", result.Split('|')[0].ToString() == "1" ? "1" : "0");
-                    ajsend.AddTextParam("registerId", result.Split('|')[1].ToString());
+                    ajsend.AddTextParam("result", result.Split('|')[0] == "1" ? "1" : "0");
+                    ajsend.AddTextParam("registerId", result.Split('|')[1]);
                     ajsend.Send(response);
                 }
                 else
@@ -1576,11 +1576,11 @@ namespace IXRANOR
             try
             {
                 string loadpath = HttpContext.Current.Server.MapPath(@"~/OneShouldKnowThat.txt");
-                using (FileStream fsss = new FileStream(loadpath, FileMode.Create, FileAccess.Write))
+                using (FileStream fileStream = new FileStream(loadpath, FileMode.Create, FileAccess.Write))
                 {
-                    using (StreamWriter sw = new StreamWriter(fsss, Encoding.Default))
+                    using (StreamWriter sw = new StreamWriter(fileStream, Encoding.Default))
                     {
-                        sw.Write((string)info);
+                        sw.Write(info);
                         ajsend.AddTextParam("result", "true");
                         ajsend.Send(response);
                         sw.Close();

@@ -78,9 +78,9 @@ namespace IXRANOR
             bool result = true;
             // Any existing row for this DocId means update; otherwise the doctor is inserted and
             // may be passed to the platform.
-            int aaa = appointmentDocInfo.SelectDocNo(model.DocId.ToString()).Tables[0].Rows.Count;
+            int docRowCount = appointmentDocInfo.SelectDocNo(model.DocId.ToString()).Tables[0].Rows.Count;
 
-            if (aaa > 0)
+            if (docRowCount > 0)
             {
                 result = appointmentDocInfo.UpdateDocInfo2(model);
                 if (!result)

@@ -866,14 +866,14 @@ namespace IXRANOR.InternetAppointmentRegister
                 if (objRegisterInfo.RegisterCardId == "")
                 {
                     resultTemp = FpatInfo.InsertPatInfoForUnHasCard(objRegisterInfo, "0", "");
-                    xmlSend.AddTextParam("result", resultTemp.Split('|')[0].ToString());
+                    xmlSend.AddTextParam("result", resultTemp.Split('|')[0]);
                     xmlSend.Send(response);
 
                 }
                 else
                 {
                     resultTemp = FpatInfo.InsertPatInfoForHasCard(objRegisterInfo, "0", "");
-                    xmlSend.AddTextParam("result", resultTemp.Split('|')[0].ToString());
+                    xmlSend.AddTextParam("result", resultTemp.Split('|')[0]);
                     xmlSend.Send(response);
                 }
                 // 预约成功后将页面的验证码清空

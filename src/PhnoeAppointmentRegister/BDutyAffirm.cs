@@ -388,7 +388,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
         if (regInfo.RegisterCardId == "")//卡序号
         {
           string resultValue = newOutpatientFace.InsertPatInfoForUnHasCard(regInfo, "0", "");
-          zyXmlAjaxSend.AddTextParam("result", resultValue.Split('|')[0].ToString());
+          zyXmlAjaxSend.AddTextParam("result", resultValue.Split('|')[0]);
           zyXmlAjaxSend.Send(response);
         }
         else
