@@ -14,18 +14,18 @@ namespace IXRANOR.Tests
         [Fact]
         public void ASettingRowComesBackAndAnUnsetPairIsEmpty()
         {
-            Site.Sql("INSERT INTO ARS_CONFIG VALUES('TestConfig', 'J1', 'value-1')");
+            Site.Sql("INSERT INTO ARS_CONFIG VALUES('TestConfig', 'Key1', 'value-1')");
 
-            Assert.Equal("value-1", Read("TestConfig", "J1"));
+            Assert.Equal("value-1", Read("TestConfig", "Key1"));
             Assert.Equal("", Read("TestConfig", "NoSuchNode"));
         }
 
         [Fact]
         public void AConfigNameThatIsNoPlainFileNameIsNotRead()
         {
-            Site.Sql("INSERT INTO ARS_CONFIG VALUES('Test/Config', 'J1', 'hidden')");
+            Site.Sql("INSERT INTO ARS_CONFIG VALUES('Test/Config', 'Key1', 'hidden')");
 
-            Assert.Equal("", Read("Test/Config", "J1"));
+            Assert.Equal("", Read("Test/Config", "Key1"));
         }
     }
 }

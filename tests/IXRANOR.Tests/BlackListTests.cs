@@ -20,22 +20,22 @@ namespace IXRANOR.Tests
         [Fact]
         public void ABlacklistItemIsAddedListedChangedMadeInvalidAndDeleted()
         {
-            Assert.Equal("True", site.Post("BlackList.aspx", "AddBlackList", "LimitType", "1", "LimitItem", "J14-13900000001", "LimitWay", "1", "Invalid", "0",
+            Assert.Equal("True", site.Post("BlackList.aspx", "AddBlackList", "LimitType", "1", "LimitItem", "BL-13900000001", "LimitWay", "1", "Invalid", "0",
                 "CreateOperator", "甲", "InvalidOperator", "").Element("result").Value);
-            Assert.Equal("True", site.Post("BlackList.aspx", "AddBlackList", "LimitType", "1", "LimitItem", "J14-R&D", "LimitWay", "1", "Invalid", "0",
+            Assert.Equal("True", site.Post("BlackList.aspx", "AddBlackList", "LimitType", "1", "LimitItem", "BL-R&D", "LimitWay", "1", "Invalid", "0",
                 "CreateOperator", "甲", "InvalidOperator", "").Element("result").Value);
-            Assert.Contains(Rows("flag", "0"), r => r[1] == "J14-R&D");
-            string[] row = Rows("flag", "0").Single(r => r[1] == "J14-13900000001");
+            Assert.Contains(Rows("flag", "0"), r => r[1] == "BL-R&D");
+            string[] row = Rows("flag", "0").Single(r => r[1] == "BL-13900000001");
             Assert.Equal("否", row[6]);
 
-            Assert.Equal("True", site.Post("BlackList.aspx", "UpdateBlackList", "AutoId", row[0], "LimitType", "1", "LimitItem", "J14-13900000002", "LimitWay", "2", "Invalid", "0",
+            Assert.Equal("True", site.Post("BlackList.aspx", "UpdateBlackList", "AutoId", row[0], "LimitType", "1", "LimitItem", "BL-13900000002", "LimitWay", "2", "Invalid", "0",
                 "CreateOperator", "乙", "InvalidOperator", "").Element("result").Value);
             Assert.Equal("乙", Rows("flag", "0").Single(r => r[0] == row[0])[3]);
 
             Assert.Equal("True", site.Post("BlackList.aspx", "InvalidBlackList", "AutoId", row[0], "InvalidOperator", "丙").Element("result").Value);
-            string[] invalid = Rows("flag", "1", "LimitItem", "J14-139", "Invalid", "1").Single();
+            string[] invalid = Rows("flag", "1", "LimitItem", "BL-139", "Invalid", "1").Single();
             Assert.Equal(new[] { "丙", "是" }, invalid.Skip(5).Take(2));
-            Assert.Empty(Rows("flag", "1", "LimitItem", "J14-139", "Invalid", "0"));
+            Assert.Empty(Rows("flag", "1", "LimitItem", "BL-139", "Invalid", "0"));
 
             Assert.Equal("True", site.Post("BlackList.aspx", "DeleteBlackList", "AutoId", row[0]).Element("result").Value);
             Assert.DoesNotContain(Rows("flag", "0"), r => r[0] == row[0]);

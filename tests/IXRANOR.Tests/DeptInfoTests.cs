@@ -76,10 +76,10 @@ namespace IXRANOR.Tests
         public void ADepartmentTypeIsInsertedOnceAndUpdatedByName()
         {
             FDeptInfo face = new FDeptInfo(Now());
-            Assert.True(face.InsertDeptTypeInfo("J24外科系", "WKX", "waikexi"));
-            Assert.True(face.InsertDeptTypeInfo("J24外科系", "WK", "waike"));
+            Assert.True(face.InsertDeptTypeInfo("测试外科系", "WKX", "waikexi"));
+            Assert.True(face.InsertDeptTypeInfo("测试外科系", "WK", "waike"));
 
-            DataTable types = new AppointmentDeptInfoBll(Now()).SelectDeptTypeInfo("J24外科系");
+            DataTable types = new AppointmentDeptInfoBll(Now()).SelectDeptTypeInfo("测试外科系");
             Assert.Equal(1, types.Rows.Count);
             Assert.Equal("WK", types.Rows[0]["CODE"]);
         }

@@ -61,13 +61,13 @@ namespace IXRANOR.Tests
         public void DoctorTypesAreInsertedOnceByNameAndListedAsOptions()
         {
             FDocInfo face = new FDocInfo(Now());
-            Assert.True(face.InsertDocTypeInfo("J25主任医师", "ZR", "zhuren"));
-            Assert.True(face.InsertDocTypeInfo("J25主任医师", "ZRYS", "zhurenyishi"));
-            DataTable types = new AppointmentDocInfoBll(Now()).SelectDocTypeInfo("J25主任医师", "0");
+            Assert.True(face.InsertDocTypeInfo("测试主任医师", "ZR", "zhuren"));
+            Assert.True(face.InsertDocTypeInfo("测试主任医师", "ZRYS", "zhurenyishi"));
+            DataTable types = new AppointmentDocInfoBll(Now()).SelectDocTypeInfo("测试主任医师", "0");
             Assert.Equal(1, types.Rows.Count);
             Assert.Equal("ZRYS", types.Rows[0]["CODE"]);
 
-            Assert.Contains("<option value ='" + types.Rows[0]["DOC_CLASS_ID"] + "'>J25主任医师</option>", new DictBll(Now()).GetDocClassHtml());
+            Assert.Contains("<option value ='" + types.Rows[0]["DOC_CLASS_ID"] + "'>测试主任医师</option>", new DictBll(Now()).GetDocClassHtml());
         }
 
         [Fact]

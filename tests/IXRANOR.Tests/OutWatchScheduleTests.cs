@@ -22,8 +22,8 @@ namespace IXRANOR.Tests
             Site.Sql("INSERT INTO APPOINTMENT_DEPT_INFO(DEPT_ID, DEPT_NAME, HOSPITAL_ID) VALUES(@d, '科室', '1')", "@d", deptId);
             Site.Sql("INSERT INTO APPOINTMENT_DOC_INFO(DOC_ID, DOC_NAME, DEPT_ID) VALUES(@doc, '医生', @d)", "@doc", docId, "@d", deptId);
             Site.Sql("INSERT INTO SYSTEM_USER(USER_SYS_ID, UESR_NAME, DEPT_ID, HOSPITAL_ID) VALUES(@u, '排班员', @d, '1')", "@u", "u" + docId, "@d", deptId);
-            Site.Sql("INSERT INTO OUT_CYCLE(CYCLE_NAME, CYCLE_START, CYCLE_END) VALUES(@name, '14:00', '17:00')", "@name", "J3下午" + docId);
-            return Site.Scalar("SELECT CYCLE_ID FROM OUT_CYCLE WHERE CYCLE_NAME=@name", "@name", "J3下午" + docId).ToString();
+            Site.Sql("INSERT INTO OUT_CYCLE(CYCLE_NAME, CYCLE_START, CYCLE_END) VALUES(@name, '14:00', '17:00')", "@name", "排班下午" + docId);
+            return Site.Scalar("SELECT CYCLE_ID FROM OUT_CYCLE WHERE CYCLE_NAME=@name", "@name", "排班下午" + docId).ToString();
         }
 
         private static string WatchRow(string deptId, string docId, string cycleId, string workDate, int appointmentLimits)
@@ -90,15 +90,15 @@ namespace IXRANOR.Tests
             site.Login("u3301");
             XElement saved = Post("DoSave", "<DocList>3301_33</DocList><BeginDate>2027-02-07</BeginDate><EndDate>2027-02-13</EndDate><IsZero>0</IsZero><WatchList>"
                 + "<row><deptId>33</deptId><userSysId>3301</userSysId><watchScheduleId>0</watchScheduleId><registerType>1</registerType><registrationLimits>2</registrationLimits>"
-                + "<appointmentLimits>6</appointmentLimits><dayOfWeek>2</dayOfWeek><timeDesc>J3下午3301</timeDesc><workDate>2027-02-09</workDate></row></WatchList>");
+                + "<appointmentLimits>6</appointmentLimits><dayOfWeek>2</dayOfWeek><timeDesc>排班下午3301</timeDesc><workDate>2027-02-09</workDate></row></WatchList>");
             Assert.Equal("1", saved.Element("result").Value);
 
             XElement row = Post("QueryOutWatchScheduleByCompare", "<beginTime>2027-02-09</beginTime><deptId>33</deptId><userSysId>3301</userSysId>").Element("list").Element("row");
-            Assert.Equal("J3下午3301", row.Element("CYCLE_NAME").Value);
+            Assert.Equal("排班下午3301", row.Element("CYCLE_NAME").Value);
             decimal id = decimal.Parse(row.Element("WATCH_SCHEDULE_ID").Value);
 
             IOutWatchScheduleBL bl = new OutWatchScheduleBL(new HISDataObj(DateTime.Now));
-            Assert.True(bl.ModifyOutWatchSchedule(new OutWatchSchedule { WatchScheduleId = id, DeptId = "33", UserSysId = "3301", RegisterTypeId = 1, RegistrationLimits = 1, AppointmentLimits = 3, DayOfWeek = "3", TimeDesc = "J3下午3301", WorkDate = new DateTime(2027, 2, 10) }));
+            Assert.True(bl.ModifyOutWatchSchedule(new OutWatchSchedule { WatchScheduleId = id, DeptId = "33", UserSysId = "3301", RegisterTypeId = 1, RegistrationLimits = 1, AppointmentLimits = 3, DayOfWeek = "3", TimeDesc = "排班下午3301", WorkDate = new DateTime(2027, 2, 10) }));
             Assert.Equal("2027-02-10", bl.GetOutDocWatchScheduleByCompare(null, "33", "3301", -1, -1, -1, "", new DateTime(2027, 2, 7), new DateTime(2027, 2, 14), "3").Tables[0].Rows[0]["WORK_DATE"]);
             Assert.True(bl.RemoveOutWatchSchedule(id));
             Assert.Equal(0, bl.GetOutDocWatchScheduleByCompare(null, "33", "", -1, -1, -1, "", new DateTime(2027, 2, 7), new DateTime(2027, 2, 14), "3").Tables[0].Rows.Count);
@@ -108,11 +108,11 @@ namespace IXRANOR.Tests
         public void TheScheduleGridListsOnlyUsableCyclesAndTheDoctorsOfADepartment()
         {
             string cycleId = Setup("34", "3401");
-            Site.Sql("INSERT INTO OUT_CYCLE(CYCLE_NAME, CYCLE_START, CYCLE_END, FLAG_INVALID) VALUES('J3停用诊时', '20:00', '21:00', 1)");
+            Site.Sql("INSERT INTO OUT_CYCLE(CYCLE_NAME, CYCLE_START, CYCLE_END, FLAG_INVALID) VALUES('停用诊时', '20:00', '21:00', 1)");
 
             string cycles = Post("GetAllTimes", "").Element("cycleNameStr").Value;
-            Assert.Contains(cycleId + "_J3下午3401", cycles.Split(','));
-            Assert.DoesNotContain("J3停用诊时", cycles);
+            Assert.Contains(cycleId + "_排班下午3401", cycles.Split(','));
+            Assert.DoesNotContain("停用诊时", cycles);
 
             XElement doctor = Post("DocSelect", "<DeptId>34</DeptId>").Element("combox").Element("row");
             Assert.Equal("3401", doctor.Element("value").Value);

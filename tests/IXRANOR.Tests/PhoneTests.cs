@@ -10,13 +10,13 @@ namespace IXRANOR.Tests
     {
         private readonly Site site = new Site();
 
-        /// <summary>Department d (class "J17内科d" of hospital 1) with doctor d01 scheduled tomorrow morning on 08:00, 08:30 and 09:00, on a register class of price 30/20.</summary>
+        /// <summary>Department d (class "电话内科d" of hospital 1) with doctor d01 scheduled tomorrow morning on 08:00, 08:30 and 09:00, on a register class of price 30/20.</summary>
         private static DateTime Tomorrow(string d)
         {
             DateTime tomorrow = DateTime.Today.AddDays(1);
             Clinic.Open(d, d + "01", tomorrow, 5, "08:00", "08:30", "09:00");
-            Site.Sql("INSERT INTO APPOINTMENT_DEPT_CLASS(DEPT_CLASS_NAME, HOSPITAL_ID) VALUES(@name, '1')", "@name", "J17内科" + d);
-            Site.Sql("UPDATE APPOINTMENT_DEPT_INFO SET DEPT_CLASS_ID=(SELECT DEPT_CLASS_ID FROM APPOINTMENT_DEPT_CLASS WHERE DEPT_CLASS_NAME=@name) WHERE DEPT_ID=@d", "@name", "J17内科" + d, "@d", d);
+            Site.Sql("INSERT INTO APPOINTMENT_DEPT_CLASS(DEPT_CLASS_NAME, HOSPITAL_ID) VALUES(@name, '1')", "@name", "电话内科" + d);
+            Site.Sql("UPDATE APPOINTMENT_DEPT_INFO SET DEPT_CLASS_ID=(SELECT DEPT_CLASS_ID FROM APPOINTMENT_DEPT_CLASS WHERE DEPT_CLASS_NAME=@name) WHERE DEPT_ID=@d", "@name", "电话内科" + d, "@d", d);
             Site.Sql("INSERT INTO REGISTER_CLASS(REGISTER_CLASS_ID, REGISTER_CLASS_NAME, POST_TITLE_ID, PRICE_FIRST, PRICE_SECOND) VALUES(@d, '主任号', @d, 30, 20)", "@d", d);
             Site.Sql("UPDATE APPOINTMENT_DOC_INFO SET POST_TITLE_ID=@d WHERE DOC_ID=@doc", "@d", d, "@doc", d + "01");
             return tomorrow;
@@ -30,7 +30,7 @@ namespace IXRANOR.Tests
 
             XElement depts = site.Post("DeptSelect.aspx", "selectDeptInfo", "hospitalId", "1");
             Assert.Equal("1", depts.Element("result").Value);
-            Assert.Contains(JArray.Parse(depts.Element("firseDept").Value), c => (string)c["name"] == "J17内科91");
+            Assert.Contains(JArray.Parse(depts.Element("firseDept").Value), c => (string)c["name"] == "电话内科91");
             Assert.Contains(JArray.Parse(depts.Element("secondeDept").Value), d => (string)d["id"] == "91");
             Site.Sql("INSERT INTO APPOINTMENT_DEPT_INFO(DEPT_ID, DEPT_NAME, HOSPITAL_ID) VALUES('9190', '无排班科', '2')");
             XElement none = site.Post("DeptSelect.aspx", "selectDeptInfo", "hospitalId", "2");

@@ -167,14 +167,14 @@ namespace IXRANOR.Tests
         public void TriageMessagesArePushedAndRepliesRead()
         {
             WebPageRequestForWebApp push = new WebPageRequestForWebApp(new HISDataObj(DateTime.Now));
-            push.SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"J30\"}");
-            push.SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"J30b\"}");
-            for (int i = 0; i < 300 && Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%J30%'")) < 2; i++)
+            push.SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"PushOrder\"}");
+            push.SetRequsetJsonToWebAppForOutTriage("{\"registerId\":\"PushOrderb\"}");
+            for (int i = 0; i < 300 && Convert.ToInt32(Site.Scalar("SELECT COUNT(*) FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%PushOrder%'")) < 2; i++)
             {
                 Thread.Sleep(100);
             }
-            string bodies = (string)Site.Scalar("SELECT GROUP_CONCAT(BODY ORDER BY BODY SEPARATOR ' ') FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%J30%'");
-            Assert.Equal("{\"registerId\":\"J30\"} {\"registerId\":\"J30b\"}", bodies);
+            string bodies = (string)Site.Scalar("SELECT GROUP_CONCAT(BODY ORDER BY BODY SEPARATOR ' ') FROM STUB_PUSH_MESSAGE WHERE BODY LIKE '%PushOrder%'");
+            Assert.Equal("{\"registerId\":\"PushOrder\"} {\"registerId\":\"PushOrderb\"}", bodies);
 
             WebPageRequestForWebApp.WebPageResponseJson reply = new WebPageRequestForWebApp.WebPageResponseJson("{\"success\":true,\"data\":{\"no\":3},\"list\":[1,2]}");
             Assert.Equal(true, reply.GetValueByKeyFromJsonObj("success"));

@@ -11,12 +11,12 @@ namespace IXRANOR.Tests
     {
         private readonly Site site = new Site();
 
-        /// <summary>Department d of class "J16外科d" with doctor d01 scheduled tomorrow morning; returns the class id.</summary>
+        /// <summary>Department d of class "网站外科d" with doctor d01 scheduled tomorrow morning; returns the class id.</summary>
         private static string Tomorrow(string d)
         {
             Clinic.Open(d, d + "01", DateTime.Today.AddDays(1), 5, "08:00", "08:30", "09:00");
-            Site.Sql("INSERT INTO APPOINTMENT_DEPT_CLASS(DEPT_CLASS_NAME, HOSPITAL_ID) VALUES(@name, '1')", "@name", "J16外科" + d);
-            string classId = Site.Scalar("SELECT DEPT_CLASS_ID FROM APPOINTMENT_DEPT_CLASS WHERE DEPT_CLASS_NAME=@name", "@name", "J16外科" + d).ToString();
+            Site.Sql("INSERT INTO APPOINTMENT_DEPT_CLASS(DEPT_CLASS_NAME, HOSPITAL_ID) VALUES(@name, '1')", "@name", "网站外科" + d);
+            string classId = Site.Scalar("SELECT DEPT_CLASS_ID FROM APPOINTMENT_DEPT_CLASS WHERE DEPT_CLASS_NAME=@name", "@name", "网站外科" + d).ToString();
             Site.Sql("UPDATE APPOINTMENT_DEPT_INFO SET DEPT_CLASS_ID=@c WHERE DEPT_ID=@d", "@c", classId, "@d", d);
             return classId;
         }
@@ -93,7 +93,7 @@ namespace IXRANOR.Tests
             Func<string, string[], string> html = (para, pairs) => site.Post("PatAppointmentIndexNew.aspx", para, pairs).Element("html").Value;
             Assert.Contains("一院", html("GetSelHospitalHTML", new[] { "HosId", "1" }));
             string classes = html("GetSelDeptClassHTML", new[] { "hospitalId", "1" });
-            Assert.Contains("Department.aspx?id=" + ArsPostEncryption.Encode("1_" + classId) + "\">J16外科162", classes);
+            Assert.Contains("Department.aspx?id=" + ArsPostEncryption.Encode("1_" + classId) + "\">网站外科162", classes);
             string depts = html("GetSelDepartmentHTML", new[] { "hospitalId", "1", "DeptClassId", classId });
             Assert.Contains("DoctorScheduling.aspx?id=" + ArsPostEncryption.Encode("1_" + classId + "_162") + "\" >科162", depts);
             string schedule = html("GetDoctorSchedulingHTML", new[] { "HosId", "1", "DeptClassId", classId, "DepartmentId", "162" });
