@@ -772,7 +772,7 @@ namespace IXRANOR
                     //时间是什么格式从传入的字符串中获取
                     string apptime = strDate.Substring(strDate.Length - 8, 8);
 
-                    TimeSpan apptime1 = TimeSpan.Parse(@apptime);
+                    TimeSpan apptime1 = TimeSpan.Parse(apptime);
 
                     //判断用户时间在上午还是下午
                     if (apptime1 < TimeSpan.Parse("12:00:00.0000000"))
@@ -1549,11 +1549,11 @@ namespace IXRANOR
             try
             {
                 string loadpath = HttpContext.Current.Server.MapPath(@"~/OneShouldKnowThat.txt");
-                using (FileStream fss = new FileStream(loadpath, FileMode.Open, FileAccess.Read))
+                using (FileStream fileStream = new FileStream(loadpath, FileMode.Open, FileAccess.Read))
                 {
-                    using (StreamReader sr = new StreamReader(fss, Encoding.Default))
+                    using (StreamReader sr = new StreamReader(fileStream, Encoding.Default))
                     {
-                        StrResults = (String)sr.ReadToEnd();
+                        StrResults = sr.ReadToEnd();
                         sr.Close();
                         sr.Dispose();
                     }

@@ -466,7 +466,7 @@ namespace IXRANOR.ARS
                     organizationInfoQueryParam.Protocol = "1";
                     organizationInfoQueryParam.ReceiverCode = "ZYHIS";
                     organizationInfoQueryParam.SenderCode = "ZYYY"; 
-                    organizationInfoQueryParam.Url = @interUrl;
+                    organizationInfoQueryParam.Url = interUrl;
                     OrganizationInfoQueryService organizationInfoQueryService = new OrganizationInfoQueryService();
                     System.Console.WriteLine(organizationInfoQueryService.Request(organizationInfoQueryParam));
                 }
@@ -486,7 +486,7 @@ namespace IXRANOR.ARS
                     param.Protocol = "1";
                     param.ReceiverCode = "ZYHIS";
                     param.SenderCode = "ZYYY";
-                    param.Url = @interUrl;
+                    param.Url = interUrl;
                     ProviderInfoQueryService service = new ProviderInfoQueryService();//医务人员查询
                     Console.WriteLine(service.Request(param));
                 }
