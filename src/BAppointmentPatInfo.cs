@@ -406,7 +406,7 @@ namespace IXRANOR
                 }
                 else
                 {
-                    if (register.AppointmentSource.ToString() == "35")
+                    if (register.AppointmentSource == 35)
                     {
                         //自助机不选择科室取一体机所在的科室
                         register.DeptId = sysUserBean.DeptId;
@@ -635,7 +635,7 @@ namespace IXRANOR
                 }
                 else
                 {
-                    if (register.AppointmentSource.ToString() == "35")
+                    if (register.AppointmentSource == 35)
                     {
                         //自助机不选择科室取一体机所在的科室
                         register.DeptId = sysUserBean.DeptId;

@@ -858,7 +858,7 @@ namespace IXRANOR.InternetAppointmentRegister
 
                 objRegisterInfo.RegisterName = xmlGet.GetTextValue("registerName");		//模型参数
 
-                bool isToday = bll.CheckTodayIsTrue("", objRegisterInfo.DocId, objRegisterInfo.RegisterTime2.ToString(), objRegisterInfo.TimeDianId, "", objRegisterInfo.IdCard.ToString(), objRegisterInfo.RegisterMobile, 5, User.DeptId,objRegisterInfo.TimeDian,datenterval);
+                bool isToday = bll.CheckTodayIsTrue("", objRegisterInfo.DocId, objRegisterInfo.RegisterTime2.ToString(), objRegisterInfo.TimeDianId, "", objRegisterInfo.IdCard, objRegisterInfo.RegisterMobile, 5, User.DeptId,objRegisterInfo.TimeDian,datenterval);
 
                 string resultTemp = "";
                 // An empty card id takes the no-card insert path. Only the part before the first

@@ -383,8 +383,8 @@ namespace IXRANOR.PhnoeAppointmentRegister
           regInfo.RegisterSex = "";
         }
         regInfo.RegisterName = zyXmlAjaxGet.GetTextValue("registerName");
-        bool resultSet = PatAppointmentInfoFace.CheckTodayIsTrue("", regInfo.DocId, regInfo.RegisterTime2.ToString(), regInfo.TimeDianId.ToString(), "",
-                                                                regInfo.IdCard.ToString(), regInfo.RegisterMobile, 15, systemUser.DeptId, regInfo.TimeDian, -1);
+        bool resultSet = PatAppointmentInfoFace.CheckTodayIsTrue("", regInfo.DocId, regInfo.RegisterTime2.ToString(), regInfo.TimeDianId, "",
+                                                                regInfo.IdCard, regInfo.RegisterMobile, 15, systemUser.DeptId, regInfo.TimeDian, -1);
         if (regInfo.RegisterCardId == "")//卡序号
         {
           string resultValue = newOutpatientFace.InsertPatInfoForUnHasCard(regInfo, "0", "");

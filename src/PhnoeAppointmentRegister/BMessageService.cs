@@ -67,7 +67,7 @@ namespace IXRANOR.PhnoeAppointmentRegister
 
     private void ClearCheckNum(AbstractSubPage page)
     {
-      ((Page)page).Session["checkNum"] = null;
+      page.Session["checkNum"] = null;
     }
 
     /// <summary>
@@ -110,11 +110,11 @@ namespace IXRANOR.PhnoeAppointmentRegister
         return;
       }
       //短信发送控制(30秒)
-      if (((Page)page).Session["checkTime"] != null)
+      if (page.Session["checkTime"] != null)
       {
-        if (((Page)page).Session["phone"] != null && ((Page)page).Session["phone"].ToString() == telPhone)
+        if (page.Session["phone"] != null && page.Session["phone"].ToString() == telPhone)
         {
-          if ((hisDataObj.DateTimeNow - DateTime.Parse(((Page)page).Session["checkTime"].ToString())).TotalSeconds <= 30)
+          if ((hisDataObj.DateTimeNow - DateTime.Parse(page.Session["checkTime"].ToString())).TotalSeconds <= 30)
           {
             zyXmlAjaxSend.AddTextParam("result", "0");
             zyXmlAjaxSend.Send(response);
@@ -140,9 +140,9 @@ namespace IXRANOR.PhnoeAppointmentRegister
       //发送手机短信
 
       string message = "校验码：" + checkNum + "，您正在完成网上预约，请输入验证码。";
-      ((Page)page).Session["phone"] = telPhone;
-      ((Page)page).Session["checkNum"] = checkNum;
-      ((Page)page).Session["checkTime"] = hisDataObj.DateTimeNow;
+      page.Session["phone"] = telPhone;
+      page.Session["checkNum"] = checkNum;
+      page.Session["checkTime"] = hisDataObj.DateTimeNow;
 
       var sm = new WebSericeForSMS(hisDataObj);
       sm.MessageSend(telPhone, message, 5, "", "");
